@@ -9,7 +9,6 @@ using System.Reflection;
 using System.Windows.Forms;
 
 using TORLATIX.Core;
-using TORLATIX.Core.UI;
 using TORLATIX.Data;
 using TORLATIX.ValvaRia.Business;
 using TORLATIX.ValvaRia.Data.EF;
@@ -39,7 +38,7 @@ namespace TORLATIX.ValvaRia.Merger
             // succeeds.
             ErrorLogger errorLogger = OpenErrorLogger(Path.Combine(m_protocolRoot, ErrorLogger.CreateFileName(srcProjectName, "Merger")));
 
-            errorLogger.WriteProcessInfo("TORLATIX.WinCan.Merger", WinCanMerger.AssemblyInfo[(int)AssemblyInfo.AssemblyProduct], WinCanMerger.AssemblyInfo[(int)AssemblyInfo.AssemblyFileVersion], "Merger[.Merger()]", ProcessInfo("\r\n"));
+            errorLogger.WriteProcessInfo("TORLATIX.WinCan.Merger", ValvaRiaMerger.AssemblyInfo[(int)AssemblyInfo.AssemblyProduct], ValvaRiaMerger.AssemblyInfo[(int)AssemblyInfo.AssemblyFileVersion], "Merger[.Merger()]", ProcessInfo("\r\n"));
             errorLogger.WriteSourceInfo($"{srcProjectName}[.sdf]");
             errorLogger.WriteDestinationInfo(m_dstUserDatabase.UnderlayingName, null, null, m_dstUserDatabase.Connector.InformationEx.ToString(), m_dstMetaDatabase.Connector.InformationEx.ToString(), null);
             errorLogger.WriteLine();
@@ -82,7 +81,7 @@ namespace TORLATIX.ValvaRia.Merger
             {
                 ProcessLogger processLogger = OpenProcessLogger(Path.Combine(m_protocolRoot, ProcessLogger.CreateFileName(srcProjectName, "Merger")), false);
 
-                processLogger.WriteProcessInfo("TORLATIX.WinCan.Merger", WinCanMerger.AssemblyInfo[(int)AssemblyInfo.AssemblyProduct], WinCanMerger.AssemblyInfo[(int)AssemblyInfo.AssemblyFileVersion], "Merger[.Merger()]", ProcessInfo("\r\n"));
+                processLogger.WriteProcessInfo("TORLATIX.WinCan.Merger", ValvaRiaMerger.AssemblyInfo[(int)AssemblyInfo.AssemblyProduct], ValvaRiaMerger.AssemblyInfo[(int)AssemblyInfo.AssemblyFileVersion], "Merger[.Merger()]", ProcessInfo("\r\n"));
                 processLogger.WriteSourceInfo($"{srcProjectName}[.sdf]");
                 processLogger.WriteDestinationInfo(m_dstProject.Data.PRJ_Key, m_dstProject.PrimaryKey.ToString(), m_dstProject.Data.PRJ_Path, m_dstUserDatabase.Connector.InformationEx.ToString(), m_dstMetaDatabase.Connector.InformationEx.ToString(), null);
                 processLogger.WriteLine();
@@ -203,8 +202,8 @@ namespace TORLATIX.ValvaRia.Merger
             if (!Directory.Exists(src)) return;
             if (!Directory.Exists(dst)) Directory.CreateDirectory(dst);
 
-            List<string> srcs = MergerEx.GetWinCanDrawFiles(src);
-            List<string> dsts = MergerEx.GetWinCanDrawFiles(dst);
+            List<string> srcs = MergerEx.GetValvaRiaDrawFiles(src);
+            List<string> dsts = MergerEx.GetValvaRiaDrawFiles(dst);
 
             // With no drawings on one side, nothing can be overwritten, so the root copy goes
             // ahead without asking.
@@ -225,7 +224,7 @@ namespace TORLATIX.ValvaRia.Merger
             //source drawings files in sub-directory. directory of Sewerage objects.
             foreach (string subDir in Directory.GetDirectories(src))
             {
-                var sources = MergerEx.GetWinCanDrawFiles(subDir);
+                var sources = MergerEx.GetValvaRiaDrawFiles(subDir);
                 string newSubDirPath = new DirectoryInfo(subDir).Name;
 
                 //folder is mapped with object id
@@ -255,7 +254,7 @@ namespace TORLATIX.ValvaRia.Merger
             //source files in sub-directories
             foreach (string subDir in Directory.GetDirectories(src))
             {
-                List<string> sources = MergerEx.GetWinCanCleverScanFiles(subDir);
+                List<string> sources = MergerEx.GetValvaRiaCleverScanFiles(subDir);
                 string folderName = new DirectoryInfo(subDir).Name;
 
                 string newSubDir = Path.Combine(dst, folderName);

@@ -1,28 +1,14 @@
 #region Using directives
 
-using TORLATIX.Controls;
-using TORLATIX.Controls.MultiPanel;
 using TORLATIX.Core;
-using TORLATIX.Core.UI;
 using TORLATIX.Data;
-using TORLATIX.Resources;
 using TORLATIX.ValvaRia.Business;
-using TORLATIX.ValvaRia.Cap;
-using TORLATIX.ValvaRia.Common;
 using TORLATIX.ValvaRia.Database;
-using TORLATIX.ValvaRia.Database.Options;
-using TORLATIX.ValvaRia.Options;
-using TORLATIX.ValvaRia.UI;
-using TORLATIX.ValvaRia.ValvaRiaService;
 using System;
 using System.IO;
 using System.Windows.Forms;
 using TORLATIX.ServiceHost;
 using ValvaRia.Backup;
-using static TORLATIX.ValvaRia.Business.Format;
-using static TORLATIX.ValvaRia.Common.WCStrings;
-using static TORLATIX.ValvaRia.Database.WCDatabase;
-using static TORLATIX.ValvaRia.Options.WCOptions;
 
 #endregion
 

@@ -10,30 +10,27 @@ using System.Runtime.Remoting;
 using System.Security;
 using System.Windows.Forms;
 
-using WinCan.Backup;
+using ValvaRia.Backup;
 
 using TORLATIX.Core;
-using TORLATIX.Core.Integration;
-using TORLATIX.Core.Security;
 using TORLATIX.Data;
 using TORLATIX.ValvaRia.Business;
 using TORLATIX.ValvaRia.Data;
 using TORLATIX.ValvaRia.Data.EF;
 using TORLATIX.ValvaRia.Database;
 using TORLATIX.ValvaRia.DatabaseUpdater;
-using TORLATIX.ValvaRia.ServiceHost;
 
 namespace TORLATIX.ValvaRia.Merger
 {
-  public class Merger : BaseMerger, IDisposable
+  public partial class Merger : BaseMerger, IDisposable
   {
     #region Mergetable
     private void MergeTable<T>(TORLATIX.ValvaRia.Database.Database dstDatabase, TORLATIX.ValvaRia.Database.Database srcDatabase, Int32 mergeMode, String criteria,
                                String prefix, String selectMethod, String findPKMethod,
                                String findSKMethod, String[] findSKFields,
                                String newMethod, Type[] newParamTypes, String[] newParamFields,
-                               String[] referenceFields, SortOrderSetMode sortOrderMode,
-                               Int32 statusMode, Int32 filterMode, Boolean protectObjects)
+                               String[] referenceFields, SortOrderSetMode sortOrderSetMode = SortOrderSetMode.DefaultOnAdd,
+                               Int32 statusMode = STA_MODE_0_NONE, Int32 filterMode = 0, Boolean protectObjects = false, Int32 sortOrderInCaption = 0)
     where T : BaseObjects, new()
     {
       // Protected objects must never be blindly added, so Ignore is raised to Request, which looks
@@ -777,14 +774,14 @@ namespace TORLATIX.ValvaRia.Merger
 
                     // Only new records get an auto-incremented sort order; updates keep their own
                     // unless the source order is to be kept.
-                    if (!destinationObject.Found && sortOrderMode == SortOrderSetMode.AutoIncrement)
+                    if (!destinationObject.Found && sortOrderSetMode == SortOrderSetMode.AutoIncrement)
                     {
                       destinationObject.BypassSortOrder = true;
                       destinationObject.SortOrder = iSortOrder++;
                     }
                     else
                     {
-                      if (sortOrderMode == SortOrderSetMode.KeepSource)
+                      if (sortOrderSetMode == SortOrderSetMode.KeepSource)
                       {
                         destinationObject.BypassSortOrder = true;
 

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Linq;
 using TORLATIX.Core;
-using TORLATIX.Core.Requests;
 using TORLATIX.ValvaRia.Business;
 using TORLATIX.ValvaRia.Data.EF;
 

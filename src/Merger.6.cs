@@ -4,8 +4,6 @@ using TORLATIX.ValvaRia.Data.EF;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Entity;
-using System.Data.Entity.Core.Objects;
 using System.IO;
 using System.Linq;
 using System.Reflection;

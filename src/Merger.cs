@@ -8,7 +8,6 @@ using TORLATIX.Core;
 using TORLATIX.ValvaRia.Database;
 using TORLATIX.ValvaRia.Business;
 using TORLATIX.ValvaRia.Data.EF;
-using System.Data.Entity;
 
 
 namespace TORLATIX.ValvaRia.Merger

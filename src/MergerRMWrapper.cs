@@ -11,18 +11,15 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 using TORLATIX.Core;
-using TORLATIX.Core.WinApi;
 using TORLATIX.Data;
 
 using TORLATIX.ValvaRia.Data;
 using TORLATIX.ValvaRia.Database;
 using TORLATIX.ValvaRia.Business;
 using TORLATIX.ValvaRia.RM;
-using TORLATIX.ValvaRia.RM.RMWrapper;
 
 using TORLATIX.ValvaRia.Web.Core;
 
-using ValvaRiaMerger;
 
 namespace TORLATIX.ValvaRia.Merger
 {
@@ -72,39 +69,39 @@ namespace TORLATIX.ValvaRia.Merger
         {
             try
             {
-                Core.Core.Application.Copyright                      = CoreLib.GetAssemblyAttribute<AssemblyCopyrightAttribute>(assembly).Copyright;
+                Core.Application.Copyright                      = CoreLib.GetAssemblyAttribute<AssemblyCopyrightAttribute>(assembly).Copyright;
             }
             catch
             {
-                Core.Core.Application.Copyright                      = "Unknown";
+                Core.Application.Copyright                      = "Unknown";
             }
             try
             {
-                Core.Core.Application.Version                        = CoreLib.GetAssemblyAttribute<AssemblyFileVersionAttribute>(assembly).Version;
+                Core.Application.Version                        = CoreLib.GetAssemblyAttribute<AssemblyFileVersionAttribute>(assembly).Version;
             }
             catch
             {
-                Core.Core.Application.Version                        = "Unknown";                
+                Core.Application.Version                        = "Unknown";                
             }
-            Core.Core.Application.Directory                          = Path.GetDirectoryName(assembly.Location);
-            Core.Core.Application.WorkstationName                    = Dns.GetHostName();
+            Core.Application.Directory                          = Path.GetDirectoryName(assembly.Location);
+            Core.Application.WorkstationName                    = Dns.GetHostName();
             try
             {
-                Core.Core.Application.ProgramID                      = new Guid(CoreLib.GetAssemblyAttribute<GuidAttribute>(assembly).Value);
+                Core.Application.ProgramID                      = new Guid(CoreLib.GetAssemblyAttribute<GuidAttribute>(assembly).Value);
             }
             catch 
             {
-                Core.Core.Application.ProgramID                      = Guid.Empty;
+                Core.Application.ProgramID                      = Guid.Empty;
             }
-            Core.Core.Application.UserName                           = "ValvaRiaMergerRM";
+            Core.Application.UserName                           = "ValvaRiaMergerRM";
             
-            DirectoryInfo directoryInfo                        = new DirectoryInfo(Core.Core.Application.Directory);
+            DirectoryInfo directoryInfo                        = new DirectoryInfo(Core.Application.Directory);
             // When the assembly is inside a "bin" folder, the program root is the folder above it,
             // so resource paths resolve from the installation root.
             if (directoryInfo.Parent.Name.Equals("bin", StringComparison.OrdinalIgnoreCase)) 
                 m_programRoot                                        = directoryInfo.Parent.FullName;
             else
-                m_programRoot                                        = Core.Core.Application.Directory;
+                m_programRoot                                        = Core.Application.Directory;
 
             string sReadPath                                     = string.Empty; 
             try
@@ -203,7 +200,7 @@ namespace TORLATIX.ValvaRia.Merger
 				        // The stored password field (index 4) is decrypted before use;
 				        // string.Concat turns a null entry into an empty string instead of
 				        // throwing.
-				        string decryptPassword                          = CryptoLib.DecryptString(string.Concat(oParameters[4]), null);
+				        string decryptPassword                          = ValvaRiaMerger.CryptoLib.DecryptString(string.Concat(oParameters[4]), null);
 
 				        // The eight connection fields are joined with ";" in their stored order;
 				        // StringConnection below depends on this positional layout, so the order
@@ -235,7 +232,7 @@ namespace TORLATIX.ValvaRia.Merger
             {
                 // A leading ";" is prepended so the string has the same shape as the destination
                 // connections, which also start with ";" before they reach StringConnection.
-                ConnectionInfo systemConnectionInfo             = ValvaRiaDatabaseLib.StringConnection(";" + sSystemConnection, out schemaType); 
+                ConnectionInfo systemConnectionInfo             = ValvaRiaMerger.ValvaRiaDatabaseLib.StringConnection(";" + sSystemConnection, out schemaType); 
 		        m_systemConnector                               = new DataConnector(systemConnectionInfo);
                 m_systemDatabase                                = new SystemDatabase(new DataConnector(m_systemConnector, "User", true), false);
             }
@@ -247,11 +244,11 @@ namespace TORLATIX.ValvaRia.Merger
 
             try
             {
-                Core.Core.Application.Copyright                      = CoreLib.GetAssemblyAttribute<AssemblyProductAttribute>(Assembly.GetExecutingAssembly()).Product;
+                Core.Application.Copyright                      = CoreLib.GetAssemblyAttribute<AssemblyProductAttribute>(Assembly.GetExecutingAssembly()).Product;
             }
             catch
             {
-                Core.Core.Application.Copyright                      = "Unknown";
+                Core.Application.Copyright                      = "Unknown";
             }
             
             if (rmParameter                                        != null)
@@ -402,7 +399,7 @@ namespace TORLATIX.ValvaRia.Merger
                 }
                 catch
                 { }
-                if (string.IsNullOrEmpty(m_ownerName))               m_ownerName                           = Core.Core.Application.UserName;
+                if (string.IsNullOrEmpty(m_ownerName))               m_ownerName                           = Core.Application.UserName;
                 try
                 {
                     m_progressType                                   = (string)rmParameter.GetValue("ProgressType", null);
@@ -433,11 +430,11 @@ namespace TORLATIX.ValvaRia.Merger
 
             try
             {
-                Core.Core.Application.Copyright                      = CoreLib.GetAssemblyAttribute<AssemblyProductAttribute>(Assembly.GetExecutingAssembly()).Product;
+                Core.Application.Copyright                      = CoreLib.GetAssemblyAttribute<AssemblyProductAttribute>(Assembly.GetExecutingAssembly()).Product;
             }
             catch
             {
-                Core.Core.Application.Copyright                      = "Unknown";
+                Core.Application.Copyright                      = "Unknown";
             }
             
             // If any argument is null, the source and destination fields keep their earlier values
@@ -563,7 +560,7 @@ namespace TORLATIX.ValvaRia.Merger
                 }
                 catch
                 { }
-                if (string.IsNullOrEmpty(m_ownerName))               m_ownerName                           = Core.Core.Application.UserName;
+                if (string.IsNullOrEmpty(m_ownerName))               m_ownerName                           = Core.Application.UserName;
                 try
                 {
                     m_progressType                                   = (string)rmParameter.GetValue("ProgressType", null);
@@ -696,13 +693,14 @@ namespace TORLATIX.ValvaRia.Merger
                         sourceMetaDataConnector                      = new DataConnector(DatabaseType.MsAccess, "Excel", Path.Combine(this.m_srcMetaDatabasePath, this.m_srcMetaProjectName), null, null, true, false, "Mdb");
                     else
                         sourceMetaDataConnector                      = new DataConnector(DatabaseType.MsSql, this.m_srcMetaDatabasePath, this.m_srcMetaProjectName, null, null, true, false, null);
-			        ValvaRiaMerger.Merger merger                     = new ValvaRiaMerger.Merger();
+			        Merger merger                                    = new Merger();
 			        merger.ProtocolRoot                              = this.m_protocolRoot;
+			        merger.SystemDatabase                            = this.m_systemDatabase;
 			        merger.ShowProgress                              = this.m_showProgress;
 			        merger.SrcUserDatabase                           = new UserDatabase(new DataConnector(sourceUserDataConnector, "Source", true), false);
 			        merger.SrcMetaDatabase                           = new MetaDatabase(new DataConnector(sourceMetaDataConnector, "SourceMeta", true), false);
 			        WCSchemaType systemSchemaType;
-			        ConnectionInfo systemConnectionInfo              = ValvaRiaDatabaseLib.StringConnection(this.m_destUserConn, out systemSchemaType);
+			        ConnectionInfo systemConnectionInfo              = ValvaRiaMerger.ValvaRiaDatabaseLib.StringConnection(this.m_destUserConn, out systemSchemaType);
 			        DataConnector dataConnector                      = new DataConnector(systemConnectionInfo);
 			        merger.DstUserDatabase                           = new UserDatabase(new DataConnector(dataConnector, "Source", true), false);
 			        // Meta access through the destination user database is turned off; the meta

@@ -1,0 +1,69 @@
+// Stand-in business classes of the suite (TORLATIX.ValvaRia.Business): one per table, wrapping its entity.
+using TORLATIX.ValvaRia.Data.EF;
+
+namespace TORLATIX.ValvaRia.Business
+{
+    public class TermsOfPayment : BaseObject<TOFP> { public TermsOfPayment() { } public TermsOfPayment(TOFP data) : base(data) { } }
+    public class Participant : BaseObject<PARTICIPANT> { public Participant() { } public Participant(PARTICIPANT data) : base(data) { } }
+    public class PartHistory : BaseObject<PARTHIST> { public PartHistory() { } public PartHistory(PARTHIST data) : base(data) { } }
+    public class _Operator : BaseObject<OPERATOR> { public _Operator() { } public _Operator(OPERATOR data) : base(data) { } }
+    public class Equipment : BaseObject<EQUIPMENT> { public Equipment() { } public Equipment(EQUIPMENT data) : base(data) { } }
+    public class EqOpX : BaseObject<EQOPX> { public EqOpX() { } public EqOpX(EQOPX data) : base(data) { } }
+    public class _Directory : BaseObject<DIRECTORY> { public _Directory() { } public _Directory(DIRECTORY data) : base(data) { } }
+    public class MetaColumn : BaseObject<METACOL> { public MetaColumn() { } public MetaColumn(METACOL data) : base(data) { } }
+    public class MetaIndex : BaseObject<METAIDX> { public MetaIndex() { } public MetaIndex(METAIDX data) : base(data) { } }
+    public class MetaObject : BaseObject<METAOBJ> { public MetaObject() { } public MetaObject(METAOBJ data) : base(data) { } }
+    public class WorkGroup : BaseObject<WORKGROUP> { public WorkGroup() { } public WorkGroup(WORKGROUP data) : base(data) { } }
+    public class WorkProcess : BaseObject<WORKPROC> { public WorkProcess() { } public WorkProcess(WORKPROC data) : base(data) { } }
+    public class WgWpX : BaseObject<WGWPX> { public WgWpX() { } public WgWpX(WGWPX data) : base(data) { } }
+    public class Docu : BaseObject<DOCU> { public Docu() { } public Docu(DOCU data) : base(data) { } }
+    public class GeoObject : BaseObject<GEOOBJ> { public GeoObject() { } public GeoObject(GEOOBJ data) : base(data) { } }
+    public class _Point : BaseObject<POINT> { public _Point() { } public _Point(POINT data) : base(data) { } }
+    public class TechAsset : BaseObject<TECHASST> { public TechAsset() { } public TechAsset(TECHASST data) : base(data) { } }
+    public class ProjectHistory : BaseObject<PROJHIST> { public ProjectHistory() { } public ProjectHistory(PROJHIST data) : base(data) { } }
+    public class Job : BaseObject<JOB> { public Job() { } public Job(JOB data) : base(data) { } }
+    public class JobVariant : BaseObject<JOBVAR> { public JobVariant() { } public JobVariant(JOBVAR data) : base(data) { } }
+    public class JobPos : BaseObject<JOBPOS> { public JobPos() { } public JobPos(JOBPOS data) : base(data) { } }
+    public class JobPosMM : BaseObject<JOBPOSMM> { public JobPosMM() { } public JobPosMM(JOBPOSMM data) : base(data) { } }
+    public class JobPosCost : BaseObject<JOBPOSCOST> { public JobPosCost() { } public JobPosCost(JOBPOSCOST data) : base(data) { } }
+    public class JobGPX : BaseObject<JOBGPX> { public JobGPX() { } public JobGPX(JOBGPX data) : base(data) { } }
+    public class JobHistory : BaseObject<JOBHIST> { public JobHistory() { } public JobHistory(JOBHIST data) : base(data) { } }
+    public class GeoArea : BaseObject<GEOAREA> { public GeoArea() { } public GeoArea(GEOAREA data) : base(data) { } }
+    public class GeoAreaAsset : BaseObject<GEOAREAASSET> { public GeoAreaAsset() { } public GeoAreaAsset(GEOAREAASSET data) : base(data) { } }
+    public class JobInvoice : BaseObject<JOBINVOICE> { public JobInvoice() { } public JobInvoice(JOBINVOICE data) : base(data) { } }
+    public class JobInvPos : BaseObject<JOBINVPOS> { public JobInvPos() { } public JobInvPos(JOBINVPOS data) : base(data) { } }
+    public class Node : BaseObject<NODE> { public Node() { } public Node(NODE data) : base(data) { } }
+    public class NodeHistory : BaseObject<NODHIST> { public NodeHistory() { } public NodeHistory(NODHIST data) : base(data) { } }
+    public class NodeReport : BaseObject<NODREP> { public NodeReport() { } public NodeReport(NODREP data) : base(data) { } }
+    public class NodePart : BaseObject<NODPART> { public NodePart() { } public NodePart(NODPART data) : base(data) { } }
+    public class NodeEntry : BaseObject<NODENTRY> { public NodeEntry() { } public NodeEntry(NODENTRY data) : base(data) { } }
+    public class NodeBuilding : BaseObject<NODBLDG> { public NodeBuilding() { } public NodeBuilding(NODBLDG data) : base(data) { } }
+    public class NodeInspection : BaseObject<NODINSP> { public NodeInspection() { } public NodeInspection(NODINSP data) : base(data) { } }
+    public class NodeStatistics : BaseObject<NODSTAT> { public NodeStatistics() { } public NodeStatistics(NODSTAT data) : base(data) { } }
+    public class NodeObservation : BaseObject<NODOBS> { public NodeObservation() { } public NodeObservation(NODOBS data) : base(data) { } }
+    public class NodeObsMM : BaseObject<NODOBSMM> { public NodeObsMM() { } public NodeObsMM(NODOBSMM data) : base(data) { } }
+    public class NodeMes : BaseObject<NODMES> { public NodeMes() { } public NodeMes(NODMES data) : base(data) { } }
+    public class NodeMesPoint : BaseObject<NODMP> { public NodeMesPoint() { } public NodeMesPoint(NODMP data) : base(data) { } }
+    public class Section : BaseObject<SECTION> { public Section() { } public Section(SECTION data) : base(data) { } }
+    public class SecHistory : BaseObject<SECHIST> { public SecHistory() { } public SecHistory(SECHIST data) : base(data) { } }
+    public class SecReport : BaseObject<SECREP> { public SecReport() { } public SecReport(SECREP data) : base(data) { } }
+    public class SecInspection : BaseObject<SECINSP> { public SecInspection() { } public SecInspection(SECINSP data) : base(data) { } }
+    public class SecStatistics : BaseObject<SECSTAT> { public SecStatistics() { } public SecStatistics(SECSTAT data) : base(data) { } }
+    public class SecObservation : BaseObject<SECOBS> { public SecObservation() { } public SecObservation(SECOBS data) : base(data) { } }
+    public class SecObsMM : BaseObject<SECOBSMM> { public SecObsMM() { } public SecObsMM(SECOBSMM data) : base(data) { } }
+    public class SecMes : BaseObject<SECMES> { public SecMes() { } public SecMes(SECMES data) : base(data) { } }
+    public class SecMesPoint : BaseObject<SECMP> { public SecMesPoint() { } public SecMesPoint(SECMP data) : base(data) { } }
+    public class UserTemplate : BaseObject<USRTPL> { public UserTemplate() { } public UserTemplate(USRTPL data) : base(data) { } }
+    public class UserVariant : BaseObject<USRVAR> { public UserVariant() { } public UserVariant(USRVAR data) : base(data) { } }
+    public class UserColumn : BaseObject<USRCOL> { public UserColumn() { } public UserColumn(USRCOL data) : base(data) { } }
+    public class UserListItem : BaseObject<USRLIST> { public UserListItem() { } public UserListItem(USRLIST data) : base(data) { } }
+    public class UserSymbol : BaseObject<USRSYMBOL> { public UserSymbol() { } public UserSymbol(USRSYMBOL data) : base(data) { } }
+    public class UserClass : BaseObject<USRCLASS> { public UserClass() { } public UserClass(USRCLASS data) : base(data) { } }
+    public class DocuX : BaseObject<DOCUX> { public DocuX() { } public DocuX(DOCUX data) : base(data) { } }
+    public class GeoObjX : BaseObject<GEOOBJX> { public GeoObjX() { } public GeoObjX(GEOOBJX data) : base(data) { } }
+    public class JobPX : BaseObject<JOBPX> { public JobPX() { } public JobPX(JOBPX data) : base(data) { } }
+    public class ProjectPX : BaseObject<PROJECTPX> { public ProjectPX() { } public ProjectPX(PROJECTPX data) : base(data) { } }
+    public class TechAssetPX : BaseObject<TAPX> { public TechAssetPX() { } public TechAssetPX(TAPX data) : base(data) { } }
+    public class NodePX : BaseObject<NODPX> { public NodePX() { } public NodePX(NODPX data) : base(data) { } }
+    public class SecPX : BaseObject<SECPX> { public SecPX() { } public SecPX(SECPX data) : base(data) { } }
+}
