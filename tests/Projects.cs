@@ -54,6 +54,16 @@ namespace Merger.Tests
             return item;
         }
 
+        /// <summary>Runs SQL on a database's connection.</summary>
+        public static void Sql(Database database, string sql)
+        {
+            using (var command = database.Connector.Connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                command.ExecuteNonQuery();
+            }
+        }
+
         /// <summary>Two nodes, a section between them, one inspection with two observations.</summary>
         public (Node from, Node to, Section section, SecInspection inspection) AddSewer(UserDatabase db, Project project, string prefix = "")
         {
