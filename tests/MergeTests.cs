@@ -11,7 +11,7 @@ namespace Merger.Tests
         {
             using (var projects = new Projects())
             {
-                var src = projects.AddSewer(projects.SrcUser, projects.SrcProject);
+                var src = Projects.AddSewer(projects.SrcUser, projects.SrcProject);
                 var merger = projects.NewMerger();
 
                 Assert.False(merger.Merge("Src"));

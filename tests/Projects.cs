@@ -21,26 +21,27 @@ namespace Merger.Tests
         {
             Directory.CreateDirectory(Path.Combine(Root, "dst"));
             Directory.CreateDirectory(Path.Combine(Root, "src"));
-            SrcUser = new UserDatabase(Connect("src/user.db3", WCSchemaType.User), false);
-            SrcMeta = new MetaDatabase(Connect("src/meta.db3", WCSchemaType.Meta), false);
-            DstUser = new UserDatabase(Connect("dst/user.db3", WCSchemaType.User), false);
-            DstMeta = new MetaDatabase(Connect("dst/meta.db3", WCSchemaType.Meta), false);
-            SrcProject = AddProject(SrcUser, "src");
-            DstProject = AddProject(DstUser, "dst");
+            SrcUser = new UserDatabase(Connect(Info("src/user.db3"), WCSchemaType.User), false);
+            SrcMeta = new MetaDatabase(Connect(Info("src/meta.db3"), WCSchemaType.Meta), false);
+            DstUser = new UserDatabase(Connect(Info("dst/user.db3"), WCSchemaType.User), false);
+            DstMeta = new MetaDatabase(Connect(Info("dst/meta.db3"), WCSchemaType.Meta), false);
+            SrcProject = AddProject(SrcUser, Path.Combine(Root, "src"), Path.Combine(Root, "src", "meta.db3"));
+            DstProject = AddProject(DstUser, Path.Combine(Root, "dst"), Path.Combine(Root, "dst", "meta.db3"));
         }
 
         public ConnectionInfo Info(string file) { return new ConnectionInfo { DatabaseType = DatabaseType.SQLite, DataSource = Path.Combine(Root, file) }; }
 
-        private DataConnector Connect(string file, WCSchemaType schema)
+        /// <summary>Brings a database to the current schema (creating it) and connects to it.</summary>
+        public static DataConnector Connect(ConnectionInfo info, WCSchemaType schema)
         {
-            string error = TORLATIX.ValvaRia.DatabaseUpdater.DatabaseUpdater.Update(Info(file), schema, out bool changed, out string protocol);
+            string error = TORLATIX.ValvaRia.DatabaseUpdater.DatabaseUpdater.Update(info, schema, out bool changed, out string protocol);
             if (error != null) throw new Exception(error);
-            return new DataConnector(Info(file));
+            return new DataConnector(info);
         }
 
-        private Project AddProject(UserDatabase database, string folder)
+        public static Project AddProject(UserDatabase database, string path, string metaPath)
         {
-            Project project = database.NewProject(new PROJECT { PRJ_PK = Guid.NewGuid(), PRJ_Key = folder, PRJ_Path = Path.Combine(Root, folder), PRJ_MetaPath = Path.Combine(Root, folder, "meta.db3") });
+            Project project = database.NewProject(new PROJECT { PRJ_PK = Guid.NewGuid(), PRJ_Key = Path.GetFileName(path), PRJ_Path = path, PRJ_MetaPath = metaPath });
             database.Insert(project);
             database.Commit();
             return project;
@@ -65,7 +66,7 @@ namespace Merger.Tests
         }
 
         /// <summary>Two nodes, a section between them, one inspection with two observations.</summary>
-        public (Node from, Node to, Section section, SecInspection inspection) AddSewer(UserDatabase db, Project project, string prefix = "")
+        public static (Node from, Node to, Section section, SecInspection inspection) AddSewer(UserDatabase db, Project project, string prefix = "")
         {
             Node from = Add(db, db.NewNode(prefix + "N1"), n => n.Data.OBJ_Project_FK = project.PrimaryKey);
             Node to = Add(db, db.NewNode(prefix + "N2"), n => n.Data.OBJ_Project_FK = project.PrimaryKey);

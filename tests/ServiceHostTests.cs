@@ -41,7 +41,7 @@ namespace Merger.Tests
         {
             using (var projects = new Projects())
             {
-                projects.AddSewer(projects.SrcUser, projects.SrcProject);
+                Projects.AddSewer(projects.SrcUser, projects.SrcProject);
                 Projects.Sql(projects.SrcUser, "DROP TABLE USRCLASS");
                 var host = new MergerServiceHostInterface();
 
