@@ -146,7 +146,7 @@ namespace TORLATIX.ValvaRia.Merger
                 "NewMetaColumn",
                 new Type[] { typeof(Guid), typeof(string), typeof(string), typeof(bool) },
                 new string[] { "MC_TableDir_REF", "MC_Column", "MC_IndexCol" },
-                new string[] { "MC_TableDir_REF", "MC_Column", "MC_IndexCol" },
+                new string[] { },
                 SortOrderSetMode.DefaultOnAdd);
 
             // Meta indexes.
@@ -163,7 +163,7 @@ namespace TORLATIX.ValvaRia.Merger
                 "NewMetaIndex",
                 new Type[] { typeof(Guid), typeof(Guid), typeof(string), typeof(bool) },
                 new string[] { "MI_ObjectTableDir_REF", "MI_Object_REF", "MI_ObjectIdx1" },
-                new string[] { "MI_ObjectTableDir_REF", "MI_Object_REF", "MI_ObjectIdx1" },
+                new string[] { },
                 SortOrderSetMode.DefaultOnAdd);
 
             // Meta objects.
@@ -180,7 +180,7 @@ namespace TORLATIX.ValvaRia.Merger
                 "NewMetaObject",
                 new Type[] { typeof(Guid), typeof(Guid), typeof(string), typeof(bool) },
                 new string[] { "OBJ_PK", "OBJ_ProjDir_REF", "OBJ_Key" },
-                new string[] { "OBJ_PK", "OBJ_ProjDir_REF", "OBJ_Key" },
+                new string[] { "OBJ_ProjDir_REF" },
                 SortOrderSetMode.DefaultOnAdd);
 
             // Work groups.

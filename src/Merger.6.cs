@@ -112,7 +112,7 @@ namespace TORLATIX.ValvaRia.Merger
             this.MergeTable<GeoArea>(m_dstUserDatabase, m_srcUserDatabase, m_mergeGeoObjects, "", "GEA_", "GEOAREAS",
                 "FindGeoAreaByPK", "FindGeoAreaByParcelIdAndJob", new string[] { "GEA_Job_REF", "GEA_ParcelID" },
                 "NewGeoArea", new Type[] { typeof(Guid?), typeof(string), typeof(bool) },
-                new string[] { }, new string[] { "GEA_DispatchComments", "GEA_ApprovedStatus", "GEA_ReviewedBy", "GEA_ReviewedDate" });
+                new string[] { }, new string[] { "GEA_Job_REF", "GEA_DispatchComments", "GEA_ApprovedStatus", "GEA_ReviewedBy", "GEA_ReviewedDate" });
 
             this.MergeTable<GeoAreaAsset>(m_dstUserDatabase, m_srcUserDatabase, m_mergeGeoObjects, "", "GEAA_", "GEOAREAASSETS",
                 "FindGeoAreaAssetByPK", "FindGeoAreaAssetByAssetAndGeoarea", new string[] { "GEAA_Asset_REF", "GEAA_GeoArea_REF" },

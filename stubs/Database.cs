@@ -72,7 +72,7 @@ namespace TORLATIX.ValvaRia.Database
                     while (reader.Read()) existing.Add(reader.GetString(1));
                 if (existing.Count == 0)
                 {
-                    Execute($"CREATE TABLE {meta.Table} (" + string.Join(", ", meta.Columns.Select(c => $"{c.Name} {SqlType(c.PropertyType)}" + (c.Name == meta.Prefix + "PK" ? " PRIMARY KEY" : ""))) + ")");
+                    Execute($"CREATE TABLE {meta.Table} (" + string.Join(", ", meta.Columns.Select(c => $"{c.Name} {SqlType(c.PropertyType)}" + (c.Name == meta.Prefix + "PK" ? " NOT NULL PRIMARY KEY" : ""))) + ")");
                     done.Add("Created table " + meta.Table);
                 }
                 else

@@ -33,5 +33,39 @@ namespace Merger.Tests
                 Assert.True(File.Exists(Path.Combine(projects.Root, "dst", "Src_copy_media_files.bat")));
             }
         }
+
+        [Fact]
+        public void MergeCopiesEveryTableAndMapsItsReferences()
+        {
+            using (var projects = new Projects())
+            {
+                var srcKeys = AllTables.Fill(projects.SrcUser, projects.SrcMeta, projects.SrcProject);
+                var merger = projects.NewMerger();
+
+                bool failed = merger.Merge("Src");
+
+                string errors = File.ReadAllText(merger.ErrorLogFile);
+                Assert.False(failed, errors);
+                var dstKeys = new System.Collections.Generic.HashSet<System.Guid>();
+                var dstRows = new System.Collections.Generic.List<(TORLATIX.ValvaRia.Business.EntityMeta, object)>();
+                foreach (var (database, schema) in new (TORLATIX.ValvaRia.Database.Database, TORLATIX.ValvaRia.Data.WCSchemaType)[] { (projects.DstMeta, TORLATIX.ValvaRia.Data.WCSchemaType.Meta), (projects.DstUser, TORLATIX.ValvaRia.Data.WCSchemaType.User) })
+                    foreach (var type in TORLATIX.ValvaRia.Database.Database.SchemaTables(schema))
+                    {
+                        var meta = TORLATIX.ValvaRia.Business.EntityMeta.Of(type);
+                        var select = database.GetType().GetMethods().Single(m => m.ReturnType == type.MakeArrayType() && m.GetParameters().Length == 4);
+                        var rows = (object[])select.Invoke(database, new object[] { null, null, 0, 0 });
+                        Assert.True(rows.Length > 0, type.Name + " was not merged");
+                        foreach (var row in rows)
+                        {
+                            dstKeys.Add((System.Guid)meta.Column(meta.Prefix + "PK").GetValue(row));
+                            dstRows.Add((meta, row));
+                        }
+                    }
+                var unmapped = dstRows.SelectMany(r => r.Item1.Columns.Where(c => AllTables.Target(r.Item1, c) != null)
+                                                          .Where(c => c.GetValue(r.Item2) is System.Guid key && !dstKeys.Contains(key))
+                                                          .Select(c => c.Name));
+                Assert.Empty(unmapped);
+            }
+        }
     }
 }
