@@ -12,13 +12,14 @@ namespace Merger.Tests
     /// <summary>A temporary folder with a source and a destination project as SQLite files.</summary>
     public sealed class Projects : IDisposable
     {
-        public readonly string Root = Path.Combine(Path.GetTempPath(), "merger-" + Guid.NewGuid().ToString("N"));
+        public readonly string Root;
         public readonly UserDatabase SrcUser, DstUser;
         public readonly MetaDatabase SrcMeta, DstMeta;
         public readonly Project SrcProject, DstProject;
 
-        public Projects()
+        public Projects(string rootSuffix = "")
         {
+            Root = Path.Combine(Path.GetTempPath(), "merger-" + Guid.NewGuid().ToString("N") + rootSuffix);
             Directory.CreateDirectory(Path.Combine(Root, "dst"));
             Directory.CreateDirectory(Path.Combine(Root, "src"));
             SrcUser = new UserDatabase(Connect(Info("src/user.db3"), WCSchemaType.User), false);
