@@ -141,5 +141,23 @@ namespace Merger.Tests
             }
             finally { Directory.Delete(dir, true); }
         }
+
+        [Fact]
+        public void ADamagedDestinationFailsTheMerge()
+        {
+            using (var projects = new Projects())
+            {
+                Projects.AddSewer(projects.SrcUser, projects.SrcProject);
+                // An index that no longer fits its table's rows.
+                Projects.Sql(projects.DstUser, "CREATE TABLE DAMAGED(a INT); CREATE INDEX DAMAGED_A ON DAMAGED(a); INSERT INTO DAMAGED VALUES (1); PRAGMA writable_schema = ON;"
+                    + "UPDATE sqlite_master SET sql = 'CREATE TABLE DAMAGED(b INT, a INT)' WHERE name = 'DAMAGED'; PRAGMA writable_schema = OFF; PRAGMA schema_version = 1000;");
+                var merger = projects.NewMerger();
+
+                Assert.True(merger.Merge("Src"));
+
+                Assert.Contains("Database integrity check failed: ", File.ReadAllText(merger.ErrorLogFile));
+                Assert.Contains("Database merged with errors!", File.ReadAllText(merger.ProcessLogFile));
+            }
+        }
     }
 }
