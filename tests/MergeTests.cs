@@ -31,6 +31,7 @@ namespace Merger.Tests
                 foreach (string log in new[] { merger.ErrorLogFile, merger.ProcessLogFile })
                     Assert.Contains("Database successfully merged!", File.ReadAllText(log));
                 Assert.True(File.Exists(Path.Combine(projects.Root, "dst", "Src_copy_media_files.bat")));
+                Assert.Equal((int)TORLATIX.ValvaRia.Business.ProjectStatus.ExternalModification, projects.SrcUser.FirstProject().Data.PRJ_Status);
             }
         }
 

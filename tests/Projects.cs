@@ -7,6 +7,9 @@ using TORLATIX.ValvaRia.Data.EF;
 using TORLATIX.ValvaRia.Database;
 using TORLATIX.ValvaRia.Merger;
 
+// Merger.JobsDuplicates and the service host settings are process-wide: tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Merger.Tests
 {
     /// <summary>A temporary folder with a source and a destination project as SQLite files.</summary>
