@@ -159,5 +159,35 @@ namespace Merger.Tests
                 Assert.Contains("Database merged with errors!", File.ReadAllText(merger.ProcessLogFile));
             }
         }
+
+        [Fact]
+        public void CancelAtTheTemplatePromptEndsTheMergeWithTheReasonLogged()
+        {
+            using (var projects = new Projects())
+            {
+                Projects.AddSewer(projects.SrcUser, projects.SrcProject);
+                Projects.AddSewer(projects.DstUser, projects.DstProject, "D");
+                Projects.Sql(projects.SrcUser, $"UPDATE SECINSP SET INS_Catalog_REF = '{Guid.NewGuid()}'");
+                Projects.Sql(projects.DstUser, $"UPDATE SECINSP SET INS_Catalog_REF = '{Guid.NewGuid()}'");
+                var merger = projects.NewMerger();
+                merger.DisableStandardsCheck = false;
+                // Closes the prompt, as its Cancel would, once it is shown.
+                var closer = new System.Threading.Thread(() =>
+                {
+                    for (int i = 0; i < 300; i++, System.Threading.Thread.Sleep(100))
+                        foreach (System.Windows.Forms.Form form in System.Windows.Forms.Application.OpenForms)
+                        {
+                            form.BeginInvoke((Action)form.Close);
+                            return;
+                        }
+                }) { IsBackground = true };
+                closer.Start();
+
+                Assert.True(merger.Merge("Src"));
+
+                Assert.Contains("You are attempting to merge projecst that have been created using different templates.", File.ReadAllText(merger.ErrorLogFile));
+                Assert.Equal(new[] { "DN1", "DN2" }, projects.DstUser.NODES().Select(n => n.OBJ_Key).OrderBy(k => k));
+            }
+        }
     }
 }
