@@ -85,10 +85,9 @@ namespace TORLATIX.ValvaRia.Business
         public DateTime? TimeStamp { get { return (DateTime?)this[Meta.Prefix + "TimeStamp"]; } }
         public int SortOrder
         {
-            get { return CoreLibToInt(this[Meta.Prefix + "SortOrder"]); }
+            get { return Convert.ToInt32(this[Meta.Prefix + "SortOrder"] ?? 0); }
             set { this[Meta.Prefix + "SortOrder"] = value; }
         }
-        private static int CoreLibToInt(object value) { return value == null ? 0 : Convert.ToInt32(value); }
 
         /// <summary>A column by name: null for a column the table does not have; setting one throws.</summary>
         public object this[string column]

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
+using TORLATIX.ValvaRia.Data;
 
 namespace TORLATIX.Core
 {
@@ -224,12 +225,10 @@ namespace TORLATIX.Core
         }
 
         /// <summary>Logs a failed object state or an exception; true when something was logged.</summary>
-        public bool WriteObjectState(object obj, object state, Exception error)
+        public bool WriteObjectState(object obj, ObjectState state, Exception error)
         {
-            string stateText = state?.ToString();
-            bool failed = error != null || (state != null && !(bool)state.GetType().GetProperty("Executed").GetValue(state));
-            if (!failed) return false;
-            string text = $"{obj?.GetType().Name ?? "(none)"} {obj}: {error?.Message ?? stateText}";
+            if (error == null && (state == null || state.Executed)) return false;
+            string text = $"{obj?.GetType().Name ?? "(none)"} {obj}: {error?.Message ?? state.ToString()}";
             if (!LogDuplicates && !m_written.Add(text)) return true;
             WriteTextLine(text);
             if (error != null) WriteError(error.InnerException);

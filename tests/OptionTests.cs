@@ -100,6 +100,29 @@ namespace Merger.Tests
         }
 
         [Fact]
+        public void GaebStatusMergeTakesMarkedVariantsAndPositionsOfMergedJobs()
+        {
+            using (var projects = new Projects())
+            {
+                var src = projects.SrcUser;
+                Job job = Projects.Add(src, src.NewJob("J", "INS"));
+                JobVariant v1 = Projects.Add(src, src.NewJobVariant("V1"), v => { v.Data.JV_Job_FK = job.PrimaryKey; v.Data.JV_MERGESTATUS = "1"; });
+                Projects.Add(src, src.NewJobVariant("V2"), v => v.Data.JV_Job_FK = job.PrimaryKey);
+                Projects.Add(src, src.NewJobPos("P1"), p => { p.Data.POS_JobVariant_FK = v1.PrimaryKey; p.Data.POS_MERGESTATUS = "1"; });
+                Projects.Add(src, src.NewJobPos("P2"), p => p.Data.POS_JobVariant_FK = v1.PrimaryKey);
+                src.Commit();
+                var merger = projects.NewMerger();
+                merger.StatusMergeEnabled = true;
+                merger.GaebStatus = 1;
+
+                Assert.False(merger.Merge("Src"));
+
+                Assert.Equal("V1", Assert.Single(projects.DstUser.JOBVARS()).JV_Key);
+                Assert.Equal("P1", Assert.Single(projects.DstUser.JOBPOSS()).POS_ItemNo);
+            }
+        }
+
+        [Fact]
         public void TheDateFilterTakesObjectsInspectedInTheRangeAndTheEndNodesOfTheirSections()
         {
             using (var projects = new Projects())
