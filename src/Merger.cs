@@ -20,16 +20,15 @@ namespace TORLATIX.ValvaRia.Merger
         public static List<string>      JobsDuplicates { get; set; }
 
         /// <summary>
-        /// Option strings hold one digit per merge kind, starting after the leading '#'. The '#'
-        /// sits at position 0 and is read as the projects mode. Since '#' minus '0' is negative,
-        /// MergeMode shows projects as "Merging disabled" for these presets.
+        /// Option strings hold one digit per merge kind, starting after the leading '#': the first
+        /// digit (position 0) is the projects mode.
         /// </summary>
         public const string USER_OPTIONS_0 = "#33311311311333000030020000000000";
         public const string USER_OPTIONS_1 = "#33111111111333000030020000000000";
         public const string USER_OPTIONS_2 = "#33333333333333000030020000000000";
         /// <summary>
-        /// For example, with the '#' at position 0, position 3 ('3') sets operators and position 4
-        /// ('3') sets equipment to standard mode. The other positions are 0 or unused.
+        /// For example, after the '#', position 3 ('3') sets operators and position 4 ('3') sets
+        /// equipment to standard mode. The other positions are 0 or unused.
         /// </summary>
         public const string META_OPTIONS_0 = "#30033000000000000000000000000000";
         public const string META_OPTIONS_1 = "#30033000000000000000000000000000";
@@ -134,12 +133,13 @@ namespace TORLATIX.ValvaRia.Merger
 
         /// <summary>
         /// A null or empty string leaves every merge mode unchanged. Otherwise all 25 user
-        /// positions are overwritten, with missing ones set to 0.
+        /// positions are overwritten, with missing ones set to 0. A leading '#' is skipped.
         /// </summary>
         public void SetUserOptions(string options)
         {
             if (!string.IsNullOrEmpty(options))
             {
+                if (options[0] == '#') options = options.Substring(1);
                 // Padding with 32 '0' characters lets a short option string still fill all 32
                 // slots; missing positions read as 0 (merging disabled). Characters beyond
                 // position 32 are ignored.
@@ -214,12 +214,14 @@ namespace TORLATIX.ValvaRia.Merger
 
         /// <summary>
         /// Only the listed positions are applied. Positions 1, 5 to 8 and 15 and above are read but
-        /// ignored, and the merge modes they leave untouched keep their current values.
+        /// ignored, and the merge modes they leave untouched keep their current values. A leading
+        /// '#' is skipped.
         /// </summary>
         public void SetMetaOptions(string options)
         {
             if (!string.IsNullOrEmpty(options))
             {
+                if (options[0] == '#') options = options.Substring(1);
                 char[] chars = (options + new string('0', 32)).ToCharArray();
 
                 for (int i = 0; i < 32; i++)

@@ -33,7 +33,7 @@ namespace Merger.Tests
             Write(projects.Root, "dst/Picture/Sec/a.jpg", "old");
             var merger = projects.NewMerger();
             char[] options = TORLATIX.ValvaRia.Merger.Merger.USER_OPTIONS_2.ToCharArray();
-            options[21] = (char)('0' + mode);
+            options[22] = (char)('0' + mode);
             merger.SetUserOptions(new string(options));
             Assert.False(merger.Merge("Src"));
             return projects;
@@ -89,8 +89,8 @@ namespace Merger.Tests
                 Write(s, "Picture/Project/p.jpg", "picture");
                 var merger = projects.NewMerger();
                 char[] options = TORLATIX.ValvaRia.Merger.Merger.USER_OPTIONS_2.ToCharArray();
-                options[18] = '3';  // documents
-                options[21] = '2';  // media files: copy
+                options[19] = '3';  // documents
+                options[22] = '2';  // media files: copy
                 merger.SetUserOptions(new string(options));
                 merger.IncludeAllDocuments = merger.ImportDrawings = merger.ImportCleverScans = true;
 

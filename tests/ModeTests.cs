@@ -24,7 +24,7 @@ namespace Merger.Tests
                 Projects.Add(dst, dst.NewOperator("D", "dst"), o => { o.PrimaryKey = keys["D"]; o.Data.OP_Deleted = o.Data.OP_TimeStamp = new DateTime(2023, 1, 1); });
                 dst.Commit();
                 var merger = projects.NewMerger();
-                merger.SetMetaOptions("#00" + mode);
+                merger.SetMetaOptions("#000" + mode);
 
                 Assert.False(merger.Merge("Src"));
 
@@ -54,7 +54,7 @@ namespace Merger.Tests
                 Projects.Add(src, src.NewSecObservation(9m, "BDD"), o => o.Data.OBS_Inspection_FK = sewer.inspection.PrimaryKey);
                 src.Commit();
                 var merger = projects.NewMerger();
-                merger.SetUserOptions("#3334");
+                merger.SetUserOptions("#33334");
 
                 Assert.False(merger.Merge("Src"));
 

@@ -14,18 +14,19 @@ namespace Merger.Tests
             using (var projects = new Projects())
             {
                 var merger = projects.NewMerger();
-                merger.SetUserOptions("#3133");
+                merger.SetUserOptions("#33133");
                 merger.SetMetaOptions("#3");
 
                 Assert.False(merger.Merge("Src"));
 
                 string log = File.ReadAllText(merger.ProcessLogFile);
+                Assert.Contains("Project merge      = Standard merge mode", log);
                 Assert.Contains("Section merge      = Add only merge mode", log);
                 Assert.Contains("Sec. Insp. merge   = Add only merge mode", log);
                 Assert.Contains("Sec. Obs. merge    = Add only merge mode", log);
                 Assert.Contains("TEA merge          = Standard merge mode", log);
                 Assert.Contains("Node merge         = Merging disabled", log);
-                Assert.Contains("Participant merge  = Merging disabled", log);
+                Assert.Contains("Participant merge  = Standard merge mode", log);
                 Assert.Contains("Operator merge     = Merging disabled", log);
             }
         }

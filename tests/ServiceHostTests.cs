@@ -42,6 +42,13 @@ namespace Merger.Tests
             using (var projects = new Projects())
             {
                 Projects.AddSewer(projects.SrcUser, projects.SrcProject);
+                // The presets' digits: META_OPTIONS_0 merges operators, USER_OPTIONS_2 copies media (mode 2).
+                Projects.Add(projects.SrcMeta, projects.SrcMeta.NewOperator("O", "src"));
+                projects.SrcMeta.Commit();
+                Projects.Add(projects.SrcUser, projects.SrcUser.NewSecObsMM("a.jpg", "PI1"), m => m.Data.OMM_Observation_FK = projects.SrcUser.SECOBSS().First().OBS_PK);
+                projects.SrcUser.Commit();
+                Directory.CreateDirectory(Path.Combine(projects.Root, "src/Picture/Sec"));
+                File.WriteAllText(Path.Combine(projects.Root, "src/Picture/Sec/a.jpg"), "picture");
                 Projects.Sql(projects.SrcUser, "DROP TABLE USRCLASS");
                 var host = new MergerServiceHostInterface();
 
@@ -51,6 +58,8 @@ namespace Merger.Tests
                 Assert.Equal(new[] { "N1", "N2" }, projects.DstUser.NODES().Select(n => n.OBJ_Key).OrderBy(k => k));
                 Assert.Single(projects.DstUser.SECINSPS());
                 Assert.Equal(2, projects.DstUser.SECOBSS().Length);
+                Assert.Equal("O", Assert.Single(projects.DstMeta.OPERATORS()).OP_Key);
+                Assert.Equal("picture", File.ReadAllText(Path.Combine(projects.Root, "dst/Picture/Sec/a.jpg")));
                 Assert.True(File.Exists(Directory.GetFiles(Path.Combine(projects.Root, "host", "Protocol"), "Src_Merger_*.log").Single()));
             }
         }
