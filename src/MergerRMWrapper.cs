@@ -693,6 +693,7 @@ namespace TORLATIX.ValvaRia.Merger
                         sourceMetaDataConnector                      = new DataConnector(DatabaseType.MsAccess, "Excel", Path.Combine(this.m_srcMetaDatabasePath, this.m_srcMetaProjectName), null, null, true, false, "Mdb");
                     else
                         sourceMetaDataConnector                      = new DataConnector(DatabaseType.MsSql, this.m_srcMetaDatabasePath, this.m_srcMetaProjectName, null, null, true, false, null);
+			        Merger.ResetJobDublicateList();
 			        Merger merger                                    = new Merger();
 			        merger.ProtocolRoot                              = this.m_protocolRoot;
 			        merger.SystemDatabase                            = this.m_systemDatabase;
@@ -730,24 +731,25 @@ namespace TORLATIX.ValvaRia.Merger
 			        merger.SrcMediaPath                              = this.m_srcUserMediaPath;
 			        merger.SetUserOptions(this.m_userMergeOptions);
 			        merger.SetMetaOptions(this.m_metaMergeOptions);
-                    // The result of the merge selects the state and the name of the log file given
-                    // back to the caller.
-                    if (merger.Merge(this.m_srcUserProjectName))
+                    // The result of the merge (true when an error was recorded) selects the state
+                    // and the name of the log file given back to the caller.
+                    if (!merger.Merge(this.m_srcUserProjectName))
 			        {
                         m_executionParameter.SetValue("ProcessState", ProcessState.Done.ToString());
-                        m_executionParameter.SetValue("ProcessMessage", "LogFile: " + merger.ProcessLogFile + ".log");
+                        m_executionParameter.SetValue("ProcessMessage", "LogFile: " + merger.ProcessLogFile);
 			        }
 			        else
 			        {
 				        m_executionParameter.SetValue("ProcessState", ProcessState.Failed.ToString());
-                        m_executionParameter.SetValue("ProcessMessage", "ErrorFile: " + merger.ErrorLogFile + ".log");
+                        m_executionParameter.SetValue("ProcessMessage", "ErrorFile: " + merger.ErrorLogFile);
                     }
                 }
-                // These lines run even after a merge, so the Done state and "Done" message replace
-                // the Failed state and log file message set above, and the caller always receives
-                // Done.
-                m_executionParameter.SetValue("ProcessState", ProcessState.Done.ToString());
-                m_executionParameter.SetValue("ProcessMessage", "Done");
+                else
+                {
+                    // No merge ran.
+                    m_executionParameter.SetValue("ProcessState", ProcessState.Done.ToString());
+                    m_executionParameter.SetValue("ProcessMessage", "Done");
+                }
                 RaiseProcessExecuted(this, m_executionParameter.ToXml());
             }
             catch (Exception exc)

@@ -171,17 +171,7 @@ namespace Merger.Tests
                 Projects.Sql(projects.DstUser, $"UPDATE SECINSP SET INS_Catalog_REF = '{Guid.NewGuid()}'");
                 var merger = projects.NewMerger();
                 merger.DisableStandardsCheck = false;
-                // Closes the prompt, as its Cancel would, once it is shown.
-                var closer = new System.Threading.Thread(() =>
-                {
-                    for (int i = 0; i < 300; i++, System.Threading.Thread.Sleep(100))
-                        foreach (System.Windows.Forms.Form form in System.Windows.Forms.Application.OpenForms)
-                        {
-                            form.BeginInvoke((Action)form.Close);
-                            return;
-                        }
-                }) { IsBackground = true };
-                closer.Start();
+                Projects.CancelPromptWhenShown();
 
                 Assert.True(merger.Merge("Src"));
 

@@ -88,6 +88,20 @@ namespace Merger.Tests
             return (from, to, section, inspection);
         }
 
+        /// <summary>Closes the next message box, as its Cancel would, once it is shown (from a second thread).</summary>
+        public static void CancelPromptWhenShown()
+        {
+            new System.Threading.Thread(() =>
+            {
+                for (int i = 0; i < 300; i++, System.Threading.Thread.Sleep(100))
+                    foreach (System.Windows.Forms.Form form in System.Windows.Forms.Application.OpenForms)
+                    {
+                        form.BeginInvoke((Action)form.Close);
+                        return;
+                    }
+            }) { IsBackground = true }.Start();
+        }
+
         /// <summary>A merger set up as the hosts set it up.</summary>
         public TORLATIX.ValvaRia.Merger.Merger NewMerger()
         {

@@ -49,33 +49,45 @@ namespace Merger.Tests
         }
 
         /// <summary>A project folder as the wrapper reads it: Projektdaten/&lt;name&gt;.mdb and the meta database Projektdaten/&lt;name&gt;.</summary>
-        private static string AddProjectFolder(string root, string folder, string name)
+        private static string AddProjectFolder(string root, string folder, string name, Guid? catalogue = null)
         {
             string data = Path.Combine(root, folder, "Projektdaten");
             Directory.CreateDirectory(data);
             Projects.Connect(new ConnectionInfo { DataSource = Path.Combine(data, name) }, WCSchemaType.Meta).Dispose();
             using (var user = new UserDatabase(Projects.Connect(new ConnectionInfo { DataSource = Path.Combine(data, name + ".mdb") }, WCSchemaType.User), false))
+            {
                 Projects.AddSewer(user, Projects.AddProject(user, Path.Combine(root, folder), null), name);
+                if (catalogue != null) Projects.Sql(user, $"UPDATE SECINSP SET INS_Catalog_REF = '{catalogue}'");
+            }
             return Path.Combine(root, folder);
         }
 
         [Fact]
-        public void ExecuteProcessMergesEachExistingProjectFolder()
+        public void ExecuteProcessMergesEachExistingProjectFolderAndReportsItsResult()
         {
             string root = Path.Combine(Path.GetTempPath(), "merger-rm-" + Guid.NewGuid().ToString("N"));
             try
             {
+                // A new host process: the job duplicate list has not been created yet.
+                TORLATIX.ValvaRia.Merger.Merger.JobsDuplicates = null;
                 Directory.CreateDirectory(Path.Combine(root, "dest"));
                 Projects.Connect(new ConnectionInfo { DataSource = Path.Combine(root, "dest", "Dest.meta") }, WCSchemaType.Meta).Dispose();
                 using (var dst = new UserDatabase(Projects.Connect(new ConnectionInfo { DataSource = Path.Combine(root, "dest", "Dest") }, WCSchemaType.User), false))
                 {
                     Projects.AddProject(dst, Path.Combine(root, "dest"), Path.Combine(root, "dest", "Dest.meta"));
-                    var folders = new[] { AddProjectFolder(root, "P1@Dest", "P1"), Path.Combine(root, "missing"), AddProjectFolder(root, "P2@Dest", "P2") };
+                    Projects.Add(dst, dst.NewJob("J", "INS"));
+                    dst.Commit();
+                    // P2 is inspected under another catalogue than P1, then in the destination: its template question is cancelled.
+                    var folders = new[] { AddProjectFolder(root, "P1@Dest", "P1"), Path.Combine(root, "missing"), AddProjectFolder(root, "P2@Dest", "P2", Guid.NewGuid()) };
+                    Projects.CancelPromptWhenShown();
 
-                    Assert.Equal(new[] { "Done Done", "Done Done" }, Execute(root, folders));
+                    var events = Execute(root, folders);
 
-                    Assert.Equal(new[] { "P1N1", "P1N2", "P2N1", "P2N2" }, dst.NODES().Select(n => n.OBJ_Key).OrderBy(k => k));
-                    Assert.Equal(2, dst.SECINSPS().Length);
+                    string protocol = Path.Combine(root, "data", "Protocol");
+                    Assert.Equal(2, events.Count);
+                    Assert.Equal("Done LogFile: " + Directory.GetFiles(protocol, "P1_Merger_*.log").Single(), events[0]);
+                    Assert.Equal("Failed ErrorFile: " + Directory.GetFiles(protocol, "P2_Merger_*.err").Single(), events[1]);
+                    Assert.Equal(new[] { "P1N1", "P1N2" }, dst.NODES().Select(n => n.OBJ_Key).OrderBy(k => k));
                     Assert.Equal(new[] { "Done Done" }, Execute(root, new string[0]));
                 }
             }
