@@ -144,8 +144,6 @@ namespace TORLATIX.ValvaRia.Merger
 
                 m_mediaLogger.Close();
                 m_mediaLogger = null;
-                // m_endTime is set here only on the success path. If MergeProject fails, the
-                // closing error log lines below reuse whatever m_endTime already held.
                 m_endTime = DateTime.Now;
 
                 if (m_errorHappens)
@@ -163,6 +161,10 @@ namespace TORLATIX.ValvaRia.Merger
                 WriteProcessText("", true);
 
                 CloseProcessLogger();
+            }
+            else
+            {
+                m_endTime = DateTime.Now;
             }
 
             // The summary goes to the error log in every case, whether or not MergeProject
@@ -516,8 +518,17 @@ namespace TORLATIX.ValvaRia.Merger
             executed = !m_dstUserDatabase.CurrentState.Executed;
             ProgressMessage(" ...Done" + (executed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
 
-            // This extra commit or rollback comes after the section pass has already been
-            // committed. It prints a second "Done" line.
+            //update job positions
+            ProgressMessage("(Re)link the job positions parent... " + m_linkedLaterals.Count, Color.Black, System.Drawing.FontStyle.Regular);
+            foreach (KeyValuePair<Guid, Guid> key in m_linkedLaterals)
+            {
+                parent = m_dstUserDatabase.FindJobPosByPK(key.Key);
+                if (parent.IsValid())
+                {
+                    ((JobPos)parent).Data.POS_JobPos_REF = (Guid?)GetMapped(key.Value);
+                    m_dstUserDatabase.Update((JobPos)parent);
+                }
+            }
             if (m_simulationMode)
             {
                 m_dstUserDatabase.Rollback();

@@ -204,7 +204,7 @@ namespace TORLATIX.ValvaRia.Merger
 
           if (dbReader.PrepareMapping(tableName, sqlString, columnDictionary, out Exception mappingException))
           {
-            Begin(BEGIN_0_NO_INDENT, "MergeTable<" + dataType.Name + ">(" + mergeMode.ToString() + ")", insertCount);
+            Begin(BEGIN_0_NO_INDENT, "MergeTable<" + dataType.Name + ">(" + mergeMode.ToString() + ")", recordCount);
 
             // All lookup and creation is done by reflection on method names, so a misspelt name
             // fails here before any row is touched.
@@ -731,6 +731,7 @@ namespace TORLATIX.ValvaRia.Merger
                         case "PPX_Type":
                         case "JPX_Type":
                         case "OPX_Type":
+                        case "TAPX_Type":
                           destinationObject[referenceField] = dbReader.GetValue(referenceField);
                           break;
 
@@ -821,7 +822,7 @@ namespace TORLATIX.ValvaRia.Merger
                       {
                         m_linkedParticipants.Add(destinationObject.PrimaryKey, (Guid)dbReader.GetSpecial("P_Participant_REF"));
                       }
-                      if (dbReader.GetSpecial("P_Responsible1_REF") != null && dbReader.GetSpecial("P_Responsible2_REF") != null)
+                      if (dbReader.GetSpecial("P_Responsible1_REF") != null || dbReader.GetSpecial("P_Responsible2_REF") != null)
                       {
                         m_linkedResponsibles.Add(destinationObject.PrimaryKey);
                       }

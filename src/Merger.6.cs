@@ -92,7 +92,7 @@ namespace TORLATIX.ValvaRia.Merger
             this.MergeTable<JobPosMM>(m_dstUserDatabase, m_srcUserDatabase, m_mergeJobPositions, "", "OMM_", "JOBPOSMMS",
                 "FindJobPosMMByPK", "FindJobPosMMByObservationAndFileName", new string[] { "OMM_JobPos_FK", "OMM_FileName" },
                 "NewJobPosMM", new Type[] { typeof(string), typeof(string) },
-                new string[] { }, new string[] { "OMM_JobPos_FK" }, SortOrderSetMode.DefaultOnAdd, 5);
+                new string[] { }, new string[] { "OMM_JobPos_FK" }, SortOrderSetMode.DefaultOnAdd, STA_MODE_0_NONE);
 
             this.MergeTable<JobPosCost>(m_dstUserDatabase, m_srcUserDatabase, m_mergeJobPositions, "", "COST_", "JOBPOSCOSTS",
                 "FindJobPosCostByPK", "FindJobPosCostByJobPosAndPosition", new string[] { "COST_JobPos_FK", "COST_Key" },

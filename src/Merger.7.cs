@@ -25,8 +25,11 @@ namespace TORLATIX.ValvaRia.Merger
                     }
                 }
                 // All updates from the loop are committed in a single call after it finishes, not
-                // once per entry.
-                m_dstUserDatabase.Commit(true, false);
+                // once per entry; a simulation rolls them back, with the rows still pending.
+                if (m_simulationMode)
+                    m_dstUserDatabase.Rollback();
+                else
+                    m_dstUserDatabase.Commit(true, false);
         }
 
         /// <summary>

@@ -22,6 +22,7 @@ namespace Merger.Tests
 
                 Participant p1 = Projects.Add(srcMeta, srcMeta.NewParticipant("P1"));
                 Projects.Add(srcMeta, srcMeta.NewParticipant("P2"), p => p.Data.P_Participant_REF = p.Data.P_Responsible1_REF = p.Data.P_Responsible2_REF = p1.PrimaryKey);
+                Projects.Add(srcMeta, srcMeta.NewParticipant("P3"), p => p.Data.P_Responsible1_REF = p1.PrimaryKey);
                 Projects.Add(srcMeta, srcMeta.NewOperator("O2"), o => o.Data.OP_Operator_REF = Projects.Add(srcMeta, srcMeta.NewOperator("O1")).PrimaryKey);
                 Projects.Add(srcMeta, srcMeta.NewEquipment("E2"), e => e.Data.EQ_Equipment_REF = Projects.Add(srcMeta, srcMeta.NewEquipment("E1")).PrimaryKey);
                 srcMeta.Commit();
@@ -31,12 +32,17 @@ namespace Merger.Tests
                 Projects.Add(src, src.NewNodeEntry("E", "1"), e => { e.Data.NOE_Node_FK = sewer.to.PrimaryKey; e.Data.NOE_Section_REF = sewer.section.PrimaryKey; });
                 Projects.Add(src, src.NewDocu("a.pdf"), d => d.Data.DOC_Record_REF = sewer.from.PrimaryKey);
                 Projects.Add(src, src.NewGeoObject("G"), g => g.Data.GO_Record_REF = sewer.from.PrimaryKey);
+                JobVariant variant = Projects.Add(src, src.NewJobVariant("V"), v => v.Data.JV_Job_FK = Projects.Add(src, src.NewJob("J", "INS")).PrimaryKey);
+                JobPos pos10 = Projects.Add(src, src.NewJobPos("10"), p => p.Data.POS_JobVariant_FK = variant.PrimaryKey);
+                Projects.Add(src, src.NewJobPos("10.1"), p => { p.Data.POS_JobVariant_FK = variant.PrimaryKey; p.Data.POS_JobPos_REF = pos10.PrimaryKey; });
+                Projects.Add(src, src.NewTechAssetPX(Projects.Add(src, src.NewTechAsset("T")).PrimaryKey, p1.PrimaryKey, "OWN"));
                 src.Commit();
 
                 Assert.False(projects.NewMerger().Merge("Src"));
 
                 var p2 = dstMeta.FindParticipantByKey("P2").Data;
                 Assert.Equal(new Guid?[] { dstP1.PrimaryKey, dstP1.PrimaryKey, dstP1.PrimaryKey }, new[] { p2.P_Participant_REF, p2.P_Responsible1_REF, p2.P_Responsible2_REF });
+                Assert.Equal(dstP1.PrimaryKey, dstMeta.FindParticipantByKey("P3").Data.P_Responsible1_REF);
                 Assert.Equal(dstO1.PrimaryKey, dstMeta.FindOperatorByKey("O2").Data.OP_Operator_REF);
                 Assert.Equal(dstE1.PrimaryKey, dstMeta.FindEquipmentByKey("E2").Data.EQ_Equipment_REF);
                 Assert.Equal(dstSewer.from.PrimaryKey, dst.NODES().Single(n => n.OBJ_Key == "N3").OBJ_Node_REF);
@@ -46,6 +52,10 @@ namespace Merger.Tests
                 Assert.Equal(dstSewer.section.PrimaryKey, entry.NOE_Section_REF);
                 Assert.Equal(dstSewer.from.PrimaryKey, Assert.Single(dst.DOCUS()).DOC_Record_REF);
                 Assert.Equal(dstSewer.from.PrimaryKey, Assert.Single(dst.GEOOBJS()).GO_Record_REF);
+                var positions = dst.JOBPOSS();
+                Assert.Equal(positions.Single(p => p.POS_ItemNo == "10").POS_PK, positions.Single(p => p.POS_ItemNo == "10.1").POS_JobPos_REF);
+                var tapx = Assert.Single(dst.TAPXS());
+                Assert.Equal(("OWN", (Guid?)dstP1.PrimaryKey), (tapx.TAPX_Type, tapx.TAPX_Participant_REF));
             }
         }
 

@@ -30,8 +30,27 @@ namespace Merger.Tests
 
                 foreach (string log in new[] { merger.ErrorLogFile, merger.ProcessLogFile })
                     Assert.Contains("Database successfully merged!", File.ReadAllText(log));
+                Assert.Contains("MergeTable<Node>(3) −► 2 entries found.", File.ReadAllText(merger.ProcessLogFile));
                 Assert.True(File.Exists(Path.Combine(projects.Root, "dst", "Src_copy_media_files.bat")));
                 Assert.Equal((int)TORLATIX.ValvaRia.Business.ProjectStatus.ExternalModification, projects.SrcUser.FirstProject().Data.PRJ_Status);
+            }
+        }
+
+        [Fact]
+        public void ASourceWithoutAProjectMergesNothingAndTheLogStillEnds()
+        {
+            using (var projects = new Projects())
+            {
+                Projects.AddSewer(projects.SrcUser, projects.SrcProject);
+                Projects.Sql(projects.SrcUser, "DELETE FROM PROJECT");
+                var merger = projects.NewMerger();
+
+                Assert.False(merger.Merge("Src"));
+
+                string log = File.ReadAllText(merger.ErrorLogFile);
+                Assert.Contains("Database successfully merged! (0 Items)", log);
+                Assert.DoesNotContain("Duration -", log);
+                Assert.Empty(projects.DstUser.NODES());
             }
         }
 

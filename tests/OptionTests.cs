@@ -38,12 +38,15 @@ namespace Merger.Tests
             {
                 Projects.Add(projects.SrcMeta, projects.SrcMeta.NewParticipant("P1"));
                 projects.SrcMeta.Commit();
+                Projects.AddSewer(projects.SrcUser, projects.SrcProject);
                 var merger = projects.NewMerger();
                 merger.SimulationMode = true;
 
                 Assert.False(merger.Merge("Src"));
 
                 Assert.Empty(projects.DstMeta.PARTICIPANTS());
+                Assert.Empty(projects.DstUser.NODES());
+                Assert.Empty(projects.DstUser.SECOBSS());
                 Assert.Contains("Simulation activ   = True", File.ReadAllText(merger.ProcessLogFile));
             }
         }
@@ -85,6 +88,11 @@ namespace Merger.Tests
                 Projects.AddSewer(src, projects.SrcProject, "B");
                 Projects.Sql(src, $"UPDATE NODE SET OBJ_MERGESTATUS = '1' WHERE OBJ_Key LIKE 'A%'; UPDATE SECTION SET OBJ_MERGESTATUS = '1' WHERE OBJ_Key = 'AS1';"
                                 + $"UPDATE SECINSP SET INS_MERGESTATUS = '1'");
+                // Job-position media have no status of their own.
+                JobVariant variant = Projects.Add(src, src.NewJobVariant("V"), v => v.Data.JV_Job_FK = Projects.Add(src, src.NewJob("J", "INS")).PrimaryKey);
+                JobPos position = Projects.Add(src, src.NewJobPos("10"), p => p.Data.POS_JobVariant_FK = variant.PrimaryKey);
+                Projects.Add(src, src.NewJobPosMM("p.jpg", "PI1"), m => m.Data.OMM_JobPos_FK = position.PrimaryKey);
+                src.Commit();
                 var merger = projects.NewMerger();
                 merger.StatusMergeEnabled = true;
                 merger.MergeStatus = 1;
@@ -97,6 +105,7 @@ namespace Merger.Tests
                 Assert.Equal(marked.inspection.PrimaryKey, Assert.Single(dst.SECINSPS()).INS_PK);
                 Assert.All(dst.SECOBSS(), o => Assert.Equal(marked.inspection.PrimaryKey, o.OBS_Inspection_FK));
                 Assert.Equal(2, dst.SECOBSS().Length);
+                Assert.Equal("p.jpg", Assert.Single(dst.JOBPOSMMS()).OMM_FileName);
             }
         }
 
