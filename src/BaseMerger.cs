@@ -207,14 +207,14 @@ namespace TORLATIX.ValvaRia.Merger
                     // Rollback, the red "!" marker and the error flag happen only when
                     // WriteObjectState reports that it logged something. A database passed here is
                     // rolled back on that path alone, so callers must not rely on this for their
-                    // own cleanup.
+                    // own cleanup. The flag is set first, so a failing rollback still marks the run.
                     if (m_errorLogger.WriteObjectState(obj, os, err))
                     {
+                        m_errorHappens = true;
+
                         m_errorLogger.Flush();
                         ProgressMessage("!", Color.Red, FontStyle.Bold, 0);
                         if (database != null) database.Rollback();
-
-                        m_errorHappens = true;
                     }
                 }
             }
@@ -238,14 +238,13 @@ namespace TORLATIX.ValvaRia.Merger
 
         protected ProcessLogger OpenProcessLogger(String filePath, bool redirectProcessLog = false)
         {
-            // The redirect flag is set before anything else and stays in force until the next
-            // call. While it is on, process lines go to the error log and the process logger is
-            // never opened or closed here.
+            // An earlier process logger is closed first; then the redirect flag is set and stays
+            // in force until the next call. While it is on, process lines go to the error log and
+            // no process logger is opened.
+            CloseProcessLogger();
             m_redirectProcessLog = redirectProcessLog;
             if (!m_redirectProcessLog)
             {
-                CloseProcessLogger();
-
                 try
                 {
                     m_processLogger = new ProcessLogger();
@@ -290,8 +289,8 @@ namespace TORLATIX.ValvaRia.Merger
         }
         protected void CloseProcessLogger()
         {
-            // With redirect on, Close leaves m_processLogger alone, so a logger opened earlier
-            // without redirect stays open and keeps its file after a later redirected Open.
+            // With redirect on, Close leaves m_processLogger alone; OpenProcessLogger closes an
+            // earlier logger before it turns redirect on, so none is left open then.
             if (!m_redirectProcessLog)
             {
                 try

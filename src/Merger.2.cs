@@ -229,9 +229,9 @@ namespace TORLATIX.ValvaRia.Merger
                 var sources = MergerEx.GetValvaRiaDrawFiles(subDir);
                 string newSubDirPath = new DirectoryInfo(subDir).Name;
 
-                //folder is mapped with object id
+                //folder is mapped with object id; one whose object was not mapped keeps its name
                 if (Guid.TryParse(newSubDirPath, out Guid actualGuid))
-                    newSubDirPath = GetMapped(actualGuid).ToString();
+                    newSubDirPath = (GetMapped(actualGuid) ?? actualGuid).ToString();
 
                 string newSubDir = Path.Combine(dst, newSubDirPath);
                 if (!Directory.Exists(newSubDir)) Directory.CreateDirectory(newSubDir);

@@ -200,10 +200,10 @@ namespace TORLATIX.ValvaRia.Merger
                 // Single quotes are doubled so that the key can sit inside a quoted SQL literal.
                 string key = primaryKey?.ToString()?.Replace("'", "''");
                 string sql;
-                // On Access the key is compared with a square-bracketed form. The {0} placeholder
-                // is left for reader.Prepare to fill with the table name.
+                // The key is compared as a quoted literal on every database type. The {0}
+                // placeholder is left for reader.Prepare to fill with the table name.
                 if (connector.GetDatabaseType() == DatabaseType.MSAccess)
-                    sql = "SELECT * FROM {0} WHERE ((" + prefix + "PK = '[" + key + "]') AND (" + prefix + "Deleted Is Null))";
+                    sql = "SELECT * FROM {0} WHERE ((" + prefix + "PK = '" + key + "') AND (" + prefix + "Deleted Is Null))";
                 else
                     sql = "SELECT * FROM {0} WHERE ((" + prefix + "PK = '" + key + "') AND (" + prefix + "Deleted Is Null))";
 

@@ -1011,6 +1011,11 @@ namespace TORLATIX.ValvaRia.Merger
             }
             ProgressMessage(" ...Done with " + errorCount.ToString() + " Errors\n", Color.Black, FontStyle.Regular, BEGIN_0_NO_INDENT);
           }
+          else
+          {
+            WriteErrorText("MergeTable(" + mergeMode.ToString() + ")", mappingException);
+            errorCount++;
+          }
         }
         // Commits what is left after the last interval; a failure here is counted but does not
         // throw.

@@ -581,9 +581,9 @@ namespace TORLATIX.ValvaRia.Merger
 
                 if (dstStandards != null && dstStandards.Length > 0)
                 {
-                    // Source nodes are filtered with OBJ_Type = 'SEC' in the same way as the
-                    // sections query. Only node inspections joined to these rows are checked.
-                    var srcSections = SrcUserDatabase.NODES("T0.OBJ_Type = 'SEC'");
+                    // Every source node is taken. Only node inspections joined to these rows are
+                    // checked.
+                    var srcSections = SrcUserDatabase.NODES();
                     var srcSecInsps = SrcUserDatabase.NODINSPS();
                     var srcStandards = from s in srcSections
                                        join i in srcSecInsps on s.OBJ_PK equals i.INS_Node_FK

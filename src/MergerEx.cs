@@ -11,15 +11,15 @@ namespace TORLATIX.ValvaRia.Merger
     {
         public static List<string> GetValvaRiaDrawFiles(string path)
         {
-            // The extension is lowercased, so matching against the list ignores case. Only the top
-            // level of the folder is searched.
-            return (from s in Directory.GetFiles(path) where "*.jpg,*.png,*.xml,*.drw".Contains(Path.GetExtension(s).ToLowerInvariant()) select s).ToList();
+            // The extension is lowercased, so matching against the list ignores case; it must equal
+            // one entry of the list. Only the top level of the folder is searched.
+            return (from s in Directory.GetFiles(path) where "*.jpg,*.png,*.xml,*.drw".Split(',').Contains("*" + Path.GetExtension(s).ToLowerInvariant()) select s).ToList();
         }
         public static List<string> GetValvaRiaCleverScanFiles(string path)
         {
             // Same filter as for drawing files but with the scan file types, again limited to the
             // top level of the folder.
-            return (from s in Directory.GetFiles(path,"*",SearchOption.TopDirectoryOnly) where "*.jpg,*.mp4,*.xml,*.x3d,*.dxf,*.ini,*.xyz".Contains(Path.GetExtension(s).ToLowerInvariant()) select s).ToList();
+            return (from s in Directory.GetFiles(path,"*",SearchOption.TopDirectoryOnly) where "*.jpg,*.mp4,*.xml,*.x3d,*.dxf,*.ini,*.xyz".Split(',').Contains("*" + Path.GetExtension(s).ToLowerInvariant()) select s).ToList();
         }
         public static void CopyFiles(IEnumerable<string> filePaths,string dstDirPath)
         { 

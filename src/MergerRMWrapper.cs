@@ -126,7 +126,8 @@ namespace TORLATIX.ValvaRia.Merger
             // that does not exist falls back to CommonApplicationData\ValvaRia.
             if (File.Exists(Path.Combine(m_programRoot, "DataRoot.dat")))
             {
-                sDataRoot                                            = new StreamReader(Path.Combine(m_programRoot, "DataRoot.dat")).ReadLine();
+                using (StreamReader reader = new StreamReader(Path.Combine(m_programRoot, "DataRoot.dat")))
+                    sDataRoot                                        = reader.ReadLine();
                 if (Directory.Exists(sDataRoot)) m_dataRoot          = sDataRoot;
                 else                             m_dataRoot          = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ValvaRia");
             }
@@ -188,8 +189,8 @@ namespace TORLATIX.ValvaRia.Merger
 
 		    // Loops until a connection string exists: a login whose entry yields one ends it;
 		    // otherwise the login name is replaced by the first "ValvaRia" login from the
-		    // configuration and tried again. If neither the run parameters nor the configuration
-		    // ever yield a connection, this never exits.
+		    // configuration and tried again. When that gives no other login, the loop ends
+		    // without a connection.
 		    while (true)
 		    {
                 if (!string.IsNullOrEmpty(sLoginName))
@@ -220,7 +221,9 @@ namespace TORLATIX.ValvaRia.Merger
                     break;
                 }
  
-                sLoginName                                    = BaseConfig.Scalar<string>(m_config.GetLogin("ValvaRia"), 0);
+                string sNextLoginName                         = BaseConfig.Scalar<string>(m_config.GetLogin("ValvaRia"), 0);
+                if (string.IsNullOrEmpty(sNextLoginName) || sNextLoginName == sLoginName) break;
+                sLoginName                                    = sNextLoginName;
             }
 
             DataConnector.MetaResourcePath = m_metaResourcesRoot;
@@ -604,7 +607,8 @@ namespace TORLATIX.ValvaRia.Merger
                     !string.IsNullOrEmpty(((m_executionParameter.GetValue("srcUserPath", null))).ToString()))
                 {
 
-                    projectPaths = XmlTools.ToObject<List<string>>(((m_executionParameter.GetValue("srcUserPath", null))).ToString());
+                    // Only folders that exist are kept; with none left the list reports Done below.
+                    projectPaths = XmlTools.ToObject<List<string>>(((m_executionParameter.GetValue("srcUserPath", null))).ToString()).FindAll(Directory.Exists);
 
                     if (projectPaths.Count > 0)
                     {
@@ -630,8 +634,8 @@ namespace TORLATIX.ValvaRia.Merger
                     }
                     else
                     {
-                        // An empty list or a missing parameter still reports Done, so callers
-                        // cannot tell "nothing to merge" from success.
+                        // An empty list, one of no existing folder or a missing parameter still
+                        // reports Done, so callers cannot tell "nothing to merge" from success.
                         m_executionParameter.SetValue("ProcessState", ProcessState.Done.ToString());
                         m_executionParameter.SetValue("ProcessMessage", "Done");
 

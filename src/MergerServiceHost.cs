@@ -56,6 +56,7 @@ namespace TORLATIX.ValvaRia.Merger
             // nLine advances after each completed stage; on failure it is stored in m_shiLine, so
             // its value tells which stage was reached before the exception.
             int nLine = 0;
+            DataConnector systemConnect = null;
             try
             {
                 //create environment
@@ -67,7 +68,7 @@ namespace TORLATIX.ValvaRia.Merger
 
                 //create system dB connection
                 if (!ConnectionInfo.IsValid(m_systemDatabaseInfo)) { throw new Exception("System database not ready or not configured!" + "\n\n" + m_systemDatabaseInfo.ToString()); }
-                DataConnector systemConnect = new DataConnector(m_systemDatabaseInfo);
+                systemConnect = new DataConnector(m_systemDatabaseInfo);
                 if (systemConnect.TryConnect(false, 5) != CheckStateType.ConnectionValid) { throw new Exception("Cannot connect to system database!" + "\n\n" + m_systemDatabaseInfo.ToString()); }
                 // The system database is opened on a derived connector with the "WCSYS" argument;
                 // the user and meta databases below use "WCUSER" and "WCMETA" the same way.
@@ -212,8 +213,8 @@ namespace TORLATIX.ValvaRia.Merger
                     // The handler is detached before the merger is disposed so it no longer calls
                     // back into this host.
                     m.ShowProgress -= new Core_ShowProgress(ShowProgress);
-                    // The system connector is disposed only on the success path; if an earlier
-                    // step throws, this line is not reached.
+                    // The system connector is disposed here on the success path; if a step
+                    // throws, the catch below disposes it.
                     systemConnect.Dispose();
 
                 }
@@ -225,6 +226,7 @@ namespace TORLATIX.ValvaRia.Merger
                 // and must read the stored error and stage number.
                 m_shiError = ex;
                 m_shiLine = nLine;
+                systemConnect?.Dispose();
             }
 
             return ok;

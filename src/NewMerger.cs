@@ -150,9 +150,13 @@ namespace TORLATIX.ValvaRia.Merger
             CloneNodeTree(srcDb);
             CloneSectionTree(srcDb);
 
-            // Parents are added before their children (node, inspection, observation, measurement,
-            // status) so that each batch save finds the rows its foreign keys point to.
+            // Parents are added before their children (node, its buildings, parts and entries,
+            // inspection, observation, measurement, status) so that each batch save finds the
+            // rows its foreign keys point to.
             AddOnlyObjects(dstDb, m_allNodes);
+            AddOnlyObjects(dstDb, m_allNodBldgs);
+            AddOnlyObjects(dstDb, m_allNodParts);
+            AddOnlyObjects(dstDb, m_allNodEntries);
             AddOnlyObjects(dstDb, m_allNodInsps);
             AddOnlyObjects(dstDb, m_allNodObss);
             AddOnlyObjects(dstDb, m_allNodMMs);
@@ -227,15 +231,18 @@ namespace TORLATIX.ValvaRia.Merger
                     {
                         // No primary-key match: falls back to the object key as a secondary key.
                         // When a match is found, the source key is mapped to the key of the
-                        // matched target row.
+                        // matched target row, and the source row takes that key so that
+                        // ApplyCurrentValues finds the tracked row.
                         KeyValuePair<Guid, StrategyFields> fields = m_teaStrategy.Find(r => r.Value.SecondaryKey == obj.TEA_ObjectKey);
                         if (fields.Key != Guid.Empty)
                         {
                             EntityKey key = CreateKey("TECHASST", "TEA_PK", fields.Key);
                             object origObject = dstDb.Entity.GetObjectByKey(key);
 
-                            dstDb.Entity.ApplyCurrentValues<TECHASST>("TECHASST", obj);
                             m_teaMapping.Add(obj.TEA_PK, fields.Key);
+                            obj.TEA_PK = fields.Key;
+                            obj.EntityKey = key;
+                            dstDb.Entity.ApplyCurrentValues<TECHASST>("TECHASST", obj);
                         }
                         else
                         {
@@ -276,8 +283,10 @@ namespace TORLATIX.ValvaRia.Merger
                             EntityKey key = CreateKey("JOB", "JOB_PK", fields.Key);
                             object origObject = dstDb.Entity.GetObjectByKey(key);
 
-                            dstDb.Entity.ApplyCurrentValues<JOB>("JOB", obj);
                             m_jobMapping.Add(obj.JOB_PK, fields.Key);
+                            obj.JOB_PK = fields.Key;
+                            obj.EntityKey = key;
+                            dstDb.Entity.ApplyCurrentValues<JOB>("JOB", obj);
                         }
                         else
                         {

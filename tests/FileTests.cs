@@ -84,6 +84,8 @@ namespace Merger.Tests
                 Write(s, "Module/Draw/Project.drw", "drawing");
                 Write(s, "Module/Draw/ProjectSettings.xml", "<ProjectSettings><ProjectPath>C:\\old\\Project.drw</ProjectPath></ProjectSettings>");
                 Write(s, $"Module/Draw/{sewer.from.PrimaryKey}/n.drw", "node drawing");
+                Guid unmapped = Guid.NewGuid();
+                Write(s, $"Module/Draw/{unmapped}/u.drw", "drawing of no merged object");
                 Write(s, "Module/CleverScan/scan1/s.x3d", "scan");
                 Write(s, "Misc/Logo/l.png", "logo");
                 Write(s, "Picture/Project/p.jpg", "picture");
@@ -101,6 +103,7 @@ namespace Merger.Tests
                 Assert.Equal("drawing", Read(d, "Module/Draw/Project.drw"));
                 Assert.Equal(Path.Combine(Path.Combine(d, "Module\\Draw"), "Project.drw"), XElement.Load(Path.Combine(d, "Module/Draw/ProjectSettings.xml")).Element("ProjectPath").Value);
                 Assert.Equal("node drawing", Read(d, $"Module/Draw/{dstSewer.from.PrimaryKey}/n.drw"));
+                Assert.Equal("drawing of no merged object", Read(d, $"Module/Draw/{unmapped}/u.drw"));
                 Assert.Equal("scan", Read(d, "Module/CleverScan/scan1/s.x3d"));
                 Assert.Equal("logo", Read(d, "Misc/Logo/l.png"));
                 Assert.Equal("picture", Read(d, "Picture/Project/p.jpg"));
@@ -130,7 +133,7 @@ namespace Merger.Tests
             string dir = Path.Combine(Path.GetTempPath(), "mergerex-" + Guid.NewGuid().ToString("N"));
             try
             {
-                foreach (string file in new[] { "a.drw", "b.txt", "c.XML", "d.x3d" }) Write(dir, file, file);
+                foreach (string file in new[] { "a.drw", "b.txt", "c.XML", "d.x3d", "e", "f.x" }) Write(dir, file, file);
                 Write(dir, "sub/ProjectSettings.xml", "<ProjectSettings><ProjectPath>x</ProjectPath></ProjectSettings>");
 
                 Assert.Equal(new[] { "a.drw", "c.XML" }, MergerEx.GetValvaRiaDrawFiles(dir).Select(Path.GetFileName).OrderBy(f => f));
@@ -177,6 +180,23 @@ namespace Merger.Tests
 
                 Assert.Contains("You are attempting to merge projecst that have been created using different templates.", File.ReadAllText(merger.ErrorLogFile));
                 Assert.Equal(new[] { "DN1", "DN2" }, projects.DstUser.NODES().Select(n => n.OBJ_Key).OrderBy(k => k));
+            }
+            // Node inspections under another catalogue ask too.
+            using (var projects = new Projects())
+            {
+                foreach (var (db, project) in new[] { (projects.SrcUser, projects.SrcProject), (projects.DstUser, projects.DstProject) })
+                {
+                    var node = Projects.Add(db, db.NewNode("N"), n => n.Data.OBJ_Project_FK = project.PrimaryKey);
+                    Projects.Add(db, db.NewNodeInspection("I", "INS", new DateTime(2024, 5, 2)), i => { i.Data.INS_Node_FK = node.PrimaryKey; i.Data.INS_Catalog_REF = Guid.NewGuid(); });
+                    db.Commit();
+                }
+                var merger = projects.NewMerger();
+                merger.DisableStandardsCheck = false;
+                Projects.CancelPromptWhenShown();
+
+                Assert.True(merger.Merge("Src"));
+
+                Assert.Contains("You are attempting to merge projecst that have been created using different templates.", File.ReadAllText(merger.ErrorLogFile));
             }
         }
     }

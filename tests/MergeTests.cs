@@ -37,6 +37,25 @@ namespace Merger.Tests
         }
 
         [Fact]
+        public void ASectionMatchesOnlyASectionBetweenNodesOfTheSameKeysOnAnAccessSource()
+        {
+            using (var projects = new Projects())
+            {
+                Projects.AddSewer(projects.SrcUser, projects.SrcProject);
+                Projects.AddSewer(projects.DstUser, projects.DstProject, "D");
+                Projects.Sql(projects.DstUser, "UPDATE SECTION SET OBJ_Key = 'S1'");
+                var merger = projects.NewMerger();
+                var access = projects.Info("src/user.db3");
+                access.DatabaseType = TORLATIX.Data.DatabaseType.MsAccess;
+                merger.SrcUserDatabase = new TORLATIX.ValvaRia.Database.UserDatabase(new TORLATIX.Data.DataConnector(access), false);
+
+                Assert.False(merger.Merge("Src"));
+
+                Assert.Equal(2, projects.DstUser.SECTIONS().Length);
+            }
+        }
+
+        [Fact]
         public void ASourceWithoutAProjectMergesNothingAndTheLogStillEnds()
         {
             using (var projects = new Projects())

@@ -107,6 +107,19 @@ namespace Merger.Tests
                 Assert.Equal(2, dst.SECOBSS().Length);
                 Assert.Equal("p.jpg", Assert.Single(dst.JOBPOSMMS()).OMM_FileName);
             }
+            // A source without the status column fails the merge.
+            using (var projects = new Projects())
+            {
+                Projects.AddSewer(projects.SrcUser, projects.SrcProject);
+                Projects.Sql(projects.SrcUser, "ALTER TABLE NODE DROP COLUMN OBJ_MERGESTATUS");
+                var merger = projects.NewMerger();
+                merger.StatusMergeEnabled = true;
+                merger.MergeStatus = 1;
+
+                Assert.True(merger.Merge("Src"));
+
+                Assert.Contains("no such column: OBJ_MERGESTATUS", File.ReadAllText(merger.ErrorLogFile));
+            }
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace Merger.Tests
     public class RMWrapperTests
     {
         /// <summary>A remote manager run against folders under root; the events it raised, in order.</summary>
-        private static List<string> Execute(string root, IEnumerable<string> projectFolders)
+        private static List<string> Execute(string root, IEnumerable<string> projectFolders, bool systemConnection = true)
         {
             string dataRootFile = Path.Combine(Path.GetDirectoryName(typeof(MergerRMWrapper).Assembly.Location), "DataRoot.dat");
             Directory.CreateDirectory(Path.Combine(root, "data"));
@@ -33,6 +33,7 @@ namespace Merger.Tests
                 ["MergerUserOptions"] = TORLATIX.ValvaRia.Merger.Merger.USER_OPTIONS_2,
                 ["MergerMetaOptions"] = TORLATIX.ValvaRia.Merger.Merger.META_OPTIONS_0,
             };
+            if (!systemConnection) parameters.Remove("SystemConnection");
             var xml = new XElement("RMParameter", parameters.Select(p => new XElement("Parameter", new XAttribute("Name", p.Key), p.Value)));
             var events = new List<string>();
             var wrapper = new MergerRMWrapper();
@@ -89,6 +90,13 @@ namespace Merger.Tests
                     Assert.Equal("Failed ErrorFile: " + Directory.GetFiles(protocol, "P2_Merger_*.err").Single(), events[1]);
                     Assert.Equal(new[] { "P1N1", "P1N2" }, dst.NODES().Select(n => n.OBJ_Key).OrderBy(k => k));
                     Assert.Equal(new[] { "Done Done" }, Execute(root, new string[0]));
+
+                    // Neither a system connection nor a login in the configuration: the run ends, and the merge fails for want of the column dictionary.
+                    List<string> withoutSystem = null;
+                    var run = new System.Threading.Thread(() => withoutSystem = Execute(root, folders.Take(1), false)) { IsBackground = true };
+                    run.Start();
+                    Assert.True(run.Join(60000));
+                    Assert.StartsWith("Failed ErrorFile: ", Assert.Single(withoutSystem));
                 }
             }
             finally { Directory.Delete(root, true); }
