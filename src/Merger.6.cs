@@ -63,7 +63,7 @@ namespace TORLATIX.ValvaRia.Merger
                 "FindJobByPK", "FindJobByKey", new string[] { "JOB_Key" },
                 "NewJob", new Type[] { typeof(string), typeof(string), typeof(bool) },
                 new string[] { }, new string[] { "JOB_TechAsst_REF", "JOB_Location_REF", "JOB_Point_REF", "JOB_Operator_REF", 
-                "JOB_Equipment_REF", "JOB_Camera_REF", "JOB_IsDefault"}, SortOrderSetMode.DefaultOnAdd, 21, protectObjects: this.m_protectObjects);
+                "JOB_Equipment_REF", "JOB_Camera_REF", "JOB_IsDefault"}, SortOrderSetMode.DefaultOnAdd, STA_MODE_21_JOB_VARIANT, protectObjects: this.m_protectObjects);
 
             // Job variants, positions, their media and costs follow jobs in parent-to-child order.
             // Each names the key of the table merged just before it, for example JV_Job_FK and

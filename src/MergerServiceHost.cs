@@ -213,9 +213,6 @@ namespace TORLATIX.ValvaRia.Merger
                     // The handler is detached before the merger is disposed so it no longer calls
                     // back into this host.
                     m.ShowProgress -= new Core_ShowProgress(ShowProgress);
-                    // The system connector is disposed here on the success path; if a step
-                    // throws, the catch below disposes it.
-                    systemConnect.Dispose();
 
                 }
             }
@@ -226,6 +223,10 @@ namespace TORLATIX.ValvaRia.Merger
                 // and must read the stored error and stage number.
                 m_shiError = ex;
                 m_shiLine = nLine;
+            }
+            finally
+            {
+                // The system connector is disposed whether the job succeeds or a step throws.
                 systemConnect?.Dispose();
             }
 
