@@ -329,7 +329,7 @@ namespace TORLATIX.ValvaRia.Merger
         /// </summary>
         private void MapLinks()
         {
-            bool executed;
+            bool failed;
             BaseObjects parent;
 
             //update participants
@@ -354,8 +354,8 @@ namespace TORLATIX.ValvaRia.Merger
             }
             // The flag is true when the last commit or rollback did NOT execute. It selects the
             // "with Errors" suffix.
-            executed = !m_dstMetaDatabase.CurrentState.Executed;
-            ProgressMessage(" ...Done" + (executed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
+            failed = !m_dstMetaDatabase.CurrentState.Executed;
+            ProgressMessage(" ...Done" + (failed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
 
             //update operators
             ProgressMessage("(Re)link the operators parent... " + m_linkedOperators.Count, Color.Black, System.Drawing.FontStyle.Regular);
@@ -376,8 +376,8 @@ namespace TORLATIX.ValvaRia.Merger
             {
                 m_dstMetaDatabase.Commit(true);
             }
-            executed = !m_dstMetaDatabase.CurrentState.Executed;
-            ProgressMessage(" ...Done" + (executed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
+            failed = !m_dstMetaDatabase.CurrentState.Executed;
+            ProgressMessage(" ...Done" + (failed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
 
             //update equipment
             ProgressMessage("(Re)link the equipment parent... " + m_linkedEquipment.Count, Color.Black, System.Drawing.FontStyle.Regular);
@@ -398,8 +398,8 @@ namespace TORLATIX.ValvaRia.Merger
             {
                 m_dstMetaDatabase.Commit(true);
             }
-            executed = !m_dstMetaDatabase.CurrentState.Executed;
-            ProgressMessage(" ...Done" + (executed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
+            failed = !m_dstMetaDatabase.CurrentState.Executed;
+            ProgressMessage(" ...Done" + (failed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
 
             //update responsibles
             ProgressMessage("(Re)link the participants responsibles... " + m_linkedResponsibles.Count, Color.Black, System.Drawing.FontStyle.Regular);
@@ -421,8 +421,8 @@ namespace TORLATIX.ValvaRia.Merger
             {
                 m_dstMetaDatabase.Commit(true);
             }
-            executed = !m_dstMetaDatabase.CurrentState.Executed;
-            ProgressMessage(" ...Done" + (executed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
+            failed = !m_dstMetaDatabase.CurrentState.Executed;
+            ProgressMessage(" ...Done" + (failed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
 
             //update documents
             ProgressMessage("(Re)link the document records... " + m_linkedDocuments.Count, Color.Black, System.Drawing.FontStyle.Regular);
@@ -449,8 +449,8 @@ namespace TORLATIX.ValvaRia.Merger
             {
                 m_dstUserDatabase.Commit(true);
             }
-            executed = !m_dstUserDatabase.CurrentState.Executed;
-            ProgressMessage(" ...Done" + (executed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
+            failed = !m_dstUserDatabase.CurrentState.Executed;
+            ProgressMessage(" ...Done" + (failed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
 
             //update geo objects
             ProgressMessage("(Re)link the geo object records... " + m_linkedGeoObjects.Count, Color.Black, System.Drawing.FontStyle.Regular);
@@ -471,8 +471,8 @@ namespace TORLATIX.ValvaRia.Merger
             {
                 m_dstUserDatabase.Commit(true);
             }
-            executed = !m_dstUserDatabase.CurrentState.Executed;
-            ProgressMessage(" ...Done" + (executed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
+            failed = !m_dstUserDatabase.CurrentState.Executed;
+            ProgressMessage(" ...Done" + (failed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
 
             //update nodes
             ProgressMessage("(Re)link the nodes parent... " + m_linkedNodes.Count, Color.Black, System.Drawing.FontStyle.Regular);
@@ -493,8 +493,8 @@ namespace TORLATIX.ValvaRia.Merger
             {
                 m_dstUserDatabase.Commit(true);
             }
-            executed = !m_dstUserDatabase.CurrentState.Executed;
-            ProgressMessage(" ...Done" + (executed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
+            failed = !m_dstUserDatabase.CurrentState.Executed;
+            ProgressMessage(" ...Done" + (failed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
 
             //update sections
             ProgressMessage("(Re)link the sections parent... " + m_linkedSections.Count, Color.Black, System.Drawing.FontStyle.Regular);
@@ -515,12 +515,12 @@ namespace TORLATIX.ValvaRia.Merger
             {
                 m_dstUserDatabase.Commit(true);
             }
-            executed = !m_dstUserDatabase.CurrentState.Executed;
-            ProgressMessage(" ...Done" + (executed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
+            failed = !m_dstUserDatabase.CurrentState.Executed;
+            ProgressMessage(" ...Done" + (failed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
 
             //update job positions
-            ProgressMessage("(Re)link the job positions parent... " + m_linkedLaterals.Count, Color.Black, System.Drawing.FontStyle.Regular);
-            foreach (KeyValuePair<Guid, Guid> key in m_linkedLaterals)
+            ProgressMessage("(Re)link the job positions parent... " + m_linkedJobPositions.Count, Color.Black, System.Drawing.FontStyle.Regular);
+            foreach (KeyValuePair<Guid, Guid> key in m_linkedJobPositions)
             {
                 parent = m_dstUserDatabase.FindJobPosByPK(key.Key);
                 if (parent.IsValid())
@@ -537,8 +537,8 @@ namespace TORLATIX.ValvaRia.Merger
             {
                 m_dstUserDatabase.Commit(true);
             }
-            executed = !m_dstUserDatabase.CurrentState.Executed;
-            ProgressMessage(" ...Done" + (executed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
+            failed = !m_dstUserDatabase.CurrentState.Executed;
+            ProgressMessage(" ...Done" + (failed ? " with Errors!\n" : "\n"), Color.Black, System.Drawing.FontStyle.Regular);
         }
         /// <summary>
         /// Gives the next sort order for an observation or inspection within its parent. The first

@@ -231,11 +231,11 @@ namespace TORLATIX.ValvaRia.Merger
             for (Int32 i = 0; i < newParamTypes.Length; i++)
               newParameter[i] = Type.Missing;
 
-            Object upstreamNodeOldGuid = null;
-            Object downstreamNodeOldGuid = null;
+            Object upstreamNodeKey = null;
+            Object downstreamNodeKey = null;
             // Reference columns are skipped by the generic copy because they are remapped
             // separately below.
-            String[] editingExcludeColumns = m_notExitingColumns.Concat(referenceFields).ToArray();
+            String[] editingExcludeColumns = m_notExistingColumns.Concat(referenceFields).ToArray();
 
             while (dbReader.Read())
             {
@@ -246,13 +246,13 @@ namespace TORLATIX.ValvaRia.Merger
               }
               m_progressIntervall++;
 
-              Boolean changed = false;
+              Boolean skip = false;
 
               Boolean isJobModuleOnly = false;
               if (jobMerge)
               {
-                String xx = dbReader.GetValue<String>(prefix + "Type");
-                isJobModuleOnly = xx == "TVI";
+                String jobType = dbReader.GetValue<String>(prefix + "Type");
+                isJobModuleOnly = jobType == "TVI";
               }
 
               Guid objectPK = (Guid)(Object)dbReader.GetSpecial(prefix + "PK");
@@ -312,7 +312,7 @@ namespace TORLATIX.ValvaRia.Merger
                         {
                           Guid sectionPK = (Guid)(Object)dbReader.GetSpecial("INS_Section_FK");
                           if (!m_pathList[0].Contains(sectionPK))
-                            changed = true;
+                            skip = true;
                         }
                         break;
 
@@ -321,7 +321,7 @@ namespace TORLATIX.ValvaRia.Merger
                         {
                           Guid inspectionPK = (Guid)(Object)dbReader.GetSpecial("STA_Inspection_FK");
                           if (!m_pathList[1].Contains(inspectionPK))
-                            changed = true;
+                            skip = true;
                         }
                         break;
 
@@ -330,7 +330,7 @@ namespace TORLATIX.ValvaRia.Merger
                         {
                           Guid inspectionPK = (Guid)(Object)dbReader.GetSpecial("OBS_Inspection_FK");
                           if (!m_pathList[1].Contains(inspectionPK))
-                            changed = true;
+                            skip = true;
                         }
                         break;
 
@@ -339,7 +339,7 @@ namespace TORLATIX.ValvaRia.Merger
                         {
                           Guid obsCodePK = (Guid)(Object)dbReader.GetSpecial("OMM_Observation_FK");
                           if (!m_pathList[2].Contains(obsCodePK))
-                            changed = true;
+                            skip = true;
                         }
                         break;
 
@@ -347,7 +347,7 @@ namespace TORLATIX.ValvaRia.Merger
                         {
                           Guid nodePK = (Guid)(Object)dbReader.GetSpecial("NOP_Node_FK");
                           if (!m_pathList[0].Contains(nodePK))
-                            changed = true;
+                            skip = true;
                         }
                         break;
 
@@ -355,7 +355,7 @@ namespace TORLATIX.ValvaRia.Merger
                         {
                           Guid nodePK = (Guid)(Object)dbReader.GetSpecial("NOE_Node_FK");
                           if (!m_pathList[0].Contains(nodePK))
-                            changed = true;
+                            skip = true;
                         }
                         break;
 
@@ -363,7 +363,7 @@ namespace TORLATIX.ValvaRia.Merger
                         {
                           Guid nodePK = (Guid)(Object)dbReader.GetSpecial("NOB_Node_FK");
                           if (!m_pathList[0].Contains(nodePK))
-                            changed = true;
+                            skip = true;
                         }
                         break;
 
@@ -371,7 +371,7 @@ namespace TORLATIX.ValvaRia.Merger
                         {
                           Guid nodePK = (Guid)(Object)dbReader.GetSpecial("INS_Node_FK");
                           if (!m_pathList[0].Contains(nodePK))
-                            changed = true;
+                            skip = true;
                         }
                         break;
 
@@ -389,7 +389,7 @@ namespace TORLATIX.ValvaRia.Merger
                         {
                           Guid jobPK = (Guid)(Object)dbReader.GetSpecial("JV_Job_FK");
                           if (!m_pathList[0].Contains(jobPK))
-                            changed = true;
+                            skip = true;
                         }
                         break;
 
@@ -397,7 +397,7 @@ namespace TORLATIX.ValvaRia.Merger
                         {
                           Guid jobPosPK = (Guid)(Object)dbReader.GetSpecial("POS_JobVariant_FK");
                           if (!m_pathList[1].Contains(jobPosPK))
-                            changed = true;
+                            skip = true;
                         }
                         break;
 
@@ -405,7 +405,7 @@ namespace TORLATIX.ValvaRia.Merger
                         {
                           Guid costPK = (Guid)(Object)dbReader.GetSpecial("COST_JobPos_FK");
                           if (!m_pathList[2].Contains(costPK))
-                            changed = true;
+                            skip = true;
                         }
                         break;
 
@@ -414,14 +414,14 @@ namespace TORLATIX.ValvaRia.Merger
                     }
                   }
                 }
-                if (changed)
+                if (skip)
                   continue;
 
                 // we need to find up/downstream node if tables section
                 if (m_useUpstreamDownstream && dataType == typeof(Section))
                 {
-                  GetFromSideTable(srcConnector, "NODE", prefix, dbReader.GetSpecial("OBJ_FromNode_REF"), "OBJ_Key", out upstreamNodeOldGuid);
-                  GetFromSideTable(srcConnector, "NODE", prefix, dbReader.GetSpecial("OBJ_ToNode_REF"), "OBJ_Key", out downstreamNodeOldGuid);
+                  GetFromSideTable(srcConnector, "NODE", prefix, dbReader.GetSpecial("OBJ_FromNode_REF"), "OBJ_Key", out upstreamNodeKey);
+                  GetFromSideTable(srcConnector, "NODE", prefix, dbReader.GetSpecial("OBJ_ToNode_REF"), "OBJ_Key", out downstreamNodeKey);
                 }
 
                 if (m_dispIntervall >= 100)
@@ -448,13 +448,13 @@ namespace TORLATIX.ValvaRia.Merger
                       Object oldPK = dbReader.GetSpecial(referenceField);
                       if (oldPK != null && GetMapped(oldPK) == null)
                       {
-                        changed = true;
+                        skip = true;
                         break;
                       }
                     }
                   }
                 }
-                if (changed)
+                if (skip)
                   continue;
 
                 // replace objects where natural key is equal but primary key differs
@@ -578,8 +578,8 @@ namespace TORLATIX.ValvaRia.Merger
                             {
                               // search the node
                               String sectionKey = dbReader.GetValue<String>("OBJ_Key");
-                              String upstreamKey = upstreamNodeOldGuid == null ? "" : upstreamNodeOldGuid.ToString();
-                              String downstreamKey = downstreamNodeOldGuid == null ? "" : downstreamNodeOldGuid.ToString();
+                              String upstreamKey = upstreamNodeKey == null ? "" : upstreamNodeKey.ToString();
+                              String downstreamKey = downstreamNodeKey == null ? "" : downstreamNodeKey.ToString();
 
                               Object objectSectionKey = FindUpDownStream(dstDatabase.Connector.Connector, sectionKey, upstreamKey, downstreamKey);
                               if (objectSectionKey != null)
@@ -645,7 +645,7 @@ namespace TORLATIX.ValvaRia.Merger
                     {
                       if ((DateTime)objectTimeStamp < (DateTime)destinationObject.TimeStamp)
                       {
-                        changed = true;
+                        skip = true;
                       }
                     }
                   }
@@ -656,7 +656,7 @@ namespace TORLATIX.ValvaRia.Merger
                   {
                     if (String.Compare((destinationObject[prefix + "GAEBSTATUS"])?.ToString() ?? "", "2", StringComparison.Ordinal) > 0)
                     {
-                      changed = true;
+                      skip = true;
                     }
                   }
 
@@ -664,10 +664,10 @@ namespace TORLATIX.ValvaRia.Merger
                   // mapped further down.
                   if (protectObjects && foundMode != 0)
                   {
-                    changed = true;
+                    skip = true;
                   }
 
-                  if (!changed)
+                  if (!skip)
                   {
                     // Copy all foreign columns to object
                     CopyRow(destinationObject, dbReader, prefix, columnDictionary, editingExcludeColumns);
@@ -851,10 +851,10 @@ namespace TORLATIX.ValvaRia.Merger
                         m_linkedDocuments.Add(destinationObject.PrimaryKey);
                       }
 
-                      String dummy = ((destinationObject["DOC_FileName"])?.ToString() ?? "");
-                      if (!String.IsNullOrEmpty(dummy))
+                      String fileName = ((destinationObject["DOC_FileName"])?.ToString() ?? "");
+                      if (!String.IsNullOrEmpty(fileName))
                       {
-                        MergeFile(Path.Combine(_srcDocuPath, dummy), Path.Combine(_dstDocuPath, dummy));
+                        MergeFile(Path.Combine(_srcDocuPath, fileName), Path.Combine(_dstDocuPath, fileName));
                       }
 
                       // Copies the whole document folder once for each merged document row,
@@ -911,7 +911,7 @@ namespace TORLATIX.ValvaRia.Merger
                     {
                       if (dbReader.GetSpecial("POS_JobPos_REF") != null)
                       {
-                        m_linkedLaterals.Add(destinationObject.PrimaryKey, (Guid)dbReader.GetSpecial("POS_JobPos_REF"));
+                        m_linkedJobPositions.Add(destinationObject.PrimaryKey, (Guid)dbReader.GetSpecial("POS_JobPos_REF"));
                       }
                     }
 

@@ -258,7 +258,7 @@ namespace TORLATIX.ValvaRia.Merger
             {
                 if (m_srcProject.IsValid())
                 {
-                    int k = 0;
+                    int errorCount = 0;
                     // A HaDDMS target accepts only a HaDDMS source. Any other target template
                     // takes any source, so this check runs in one direction only.
                     if (m_dstProject.Data.PRJ_DefTemplate_REF == m_haddmsTpl)
@@ -267,10 +267,10 @@ namespace TORLATIX.ValvaRia.Merger
                         if (m_srcProject.Data.PRJ_DefTemplate_REF != m_haddmsTpl)
                         {
                             WriteErrorText(Translation.Txt(CLASS_NAME, "txtHADDMS", "MergeProject() : Target project is HADDMS, but source project not, cannot be merged!"), null);
-                            k++;
+                            errorCount++;
                             m_errorHappens = true;
                             // Returns before Begin is called, so no matching End is written for
-                            // this case. The counter k is never read on this path.
+                            // this case. The error count is never read on this path.
                             return false;
                         }
                     }
@@ -278,7 +278,7 @@ namespace TORLATIX.ValvaRia.Merger
                     try
                     {
                         // Begin opens a logged step that the finally block always closes with End.
-                        // k carries the error count from the catch block into that End call.
+                        // errorCount carries the count from the catch block into that End call.
                         Begin(0, "MergeProject()", 1);
 
                         // Target project might not exist, so create a new one. Must be the program's project type!
@@ -350,11 +350,11 @@ namespace TORLATIX.ValvaRia.Merger
                         // instead of throwing. Work committed before the failure, such as a newly
                         // created target project, is not rolled back.
                         WriteErrorText("MergeProject()", m_dstProject, m_dstUserDatabase.CurrentState, ex, m_dstUserDatabase);
-                        k++;
+                        errorCount++;
                     }
                     finally
                     {
-                        End(0, "MergeProject()", 1, k);
+                        End(0, "MergeProject()", 1, errorCount);
                         WriteLog("");
                     }
                 }

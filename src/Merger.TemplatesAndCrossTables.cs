@@ -15,13 +15,13 @@ namespace TORLATIX.ValvaRia.Merger
     private void ConnectNodeEntries() {
                 foreach (KeyValuePair<Guid, Guid> entry in m_entrySectionRef)
                 {
-                    var srcNodeEntry = m_dstUserDatabase.FindNodeEntryByPK(entry.Key);
-                    if (srcNodeEntry.IsFound())
+                    var dstNodeEntry = m_dstUserDatabase.FindNodeEntryByPK(entry.Key);
+                    if (dstNodeEntry.IsFound())
                     {
                         // The stored section id is passed through GetMapped before it is written,
                         // rather than written as it stands.
-                        srcNodeEntry.Data.NOE_Section_REF = (Guid?)GetMapped(entry.Value);
-                        m_dstUserDatabase.Update(srcNodeEntry);
+                        dstNodeEntry.Data.NOE_Section_REF = (Guid?)GetMapped(entry.Value);
+                        m_dstUserDatabase.Update(dstNodeEntry);
                     }
                 }
                 // All updates from the loop are committed in a single call after it finishes, not

@@ -347,7 +347,7 @@ namespace TORLATIX.ValvaRia.Merger
 
 
         // this list contains the table columns witch will be ignored while inspections will be created
-        private string[] m_notExitingColumns = { "OBS_GradeM", "OBS_ScoreM" };
+        private string[] m_notExistingColumns = { "OBS_GradeM", "OBS_ScoreM" };
 
 
         private bool m_useTimestamps       = true;
@@ -368,7 +368,7 @@ namespace TORLATIX.ValvaRia.Merger
         private List<Guid> m_linkedGeoObjects = new List<Guid>();
         private Dictionary<Guid, Guid> m_linkedNodes = new Dictionary<Guid, Guid>();
         private Dictionary<Guid, Guid> m_linkedSections = new Dictionary<Guid, Guid>();
-        private Dictionary<Guid, Guid> m_linkedLaterals = new Dictionary<Guid, Guid>();
+        private Dictionary<Guid, Guid> m_linkedJobPositions = new Dictionary<Guid, Guid>();
 
         // only used in section branch interconnection
         private List<Guid> m_replacedForeignKeys = new List<Guid>();
@@ -583,10 +583,10 @@ namespace TORLATIX.ValvaRia.Merger
                 {
                     // Every source node is taken. Only node inspections joined to these rows are
                     // checked.
-                    var srcSections = SrcUserDatabase.NODES();
-                    var srcSecInsps = SrcUserDatabase.NODINSPS();
-                    var srcStandards = from s in srcSections
-                                       join i in srcSecInsps on s.OBJ_PK equals i.INS_Node_FK
+                    var srcNodes = SrcUserDatabase.NODES();
+                    var srcNodInsps = SrcUserDatabase.NODINSPS();
+                    var srcStandards = from s in srcNodes
+                                       join i in srcNodInsps on s.OBJ_PK equals i.INS_Node_FK
                                        group i by i.INS_Catalog_REF into standards
                                        select new { item = standards.FirstOrDefault().INS_Catalog_REF };
 

@@ -654,8 +654,8 @@ namespace TORLATIX.ValvaRia.Merger
             {
                 // The error key is built from module, type and method name, so the reported
                 // location points to this method.
-                MethodBase missingMethodBase = MethodInfo.GetCurrentMethod();
-                string key = missingMethodBase.Module.FullyQualifiedName + "/" + missingMethodBase.ReflectedType + "/" + missingMethodBase.Name;
+                MethodBase currentMethod = MethodInfo.GetCurrentMethod();
+                string key = currentMethod.Module.FullyQualifiedName + "/" + currentMethod.ReflectedType + "/" + currentMethod.Name;
 
                 ProcessError(m_executionParameter, key, exc);
             }
@@ -704,9 +704,9 @@ namespace TORLATIX.ValvaRia.Merger
 			        merger.ShowProgress                              = this.m_showProgress;
 			        merger.SrcUserDatabase                           = new UserDatabase(new DataConnector(sourceUserDataConnector, "Source", true), false);
 			        merger.SrcMetaDatabase                           = new MetaDatabase(new DataConnector(sourceMetaDataConnector, "SourceMeta", true), false);
-			        WCSchemaType systemSchemaType;
-			        ConnectionInfo systemConnectionInfo              = ValvaRiaMerger.ValvaRiaDatabaseLib.StringConnection(this.m_destUserConn, out systemSchemaType);
-			        DataConnector dataConnector                      = new DataConnector(systemConnectionInfo);
+			        WCSchemaType destUserSchemaType;
+			        ConnectionInfo destUserConnectionInfo            = ValvaRiaMerger.ValvaRiaDatabaseLib.StringConnection(this.m_destUserConn, out destUserSchemaType);
+			        DataConnector dataConnector                      = new DataConnector(destUserConnectionInfo);
 			        merger.DstUserDatabase                           = new UserDatabase(new DataConnector(dataConnector, "Source", true), false);
 			        // Meta access through the destination user database is turned off; the meta
 			        // target comes only from the project's own meta connection below.
@@ -758,8 +758,8 @@ namespace TORLATIX.ValvaRia.Merger
             }
             catch (Exception exc)
             {
-                MethodBase missingMethodBase = MethodInfo.GetCurrentMethod();
-                string key = missingMethodBase.Module.FullyQualifiedName + "/" + missingMethodBase.ReflectedType + "/" + missingMethodBase.Name;
+                MethodBase currentMethod = MethodInfo.GetCurrentMethod();
+                string key = currentMethod.Module.FullyQualifiedName + "/" + currentMethod.ReflectedType + "/" + currentMethod.Name;
 
                 ProcessError(m_executionParameter, key, exc);
             }
@@ -780,7 +780,7 @@ namespace TORLATIX.ValvaRia.Merger
         {
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ConditionChechedHandler(object sender, object message)
+        private void ConditionCheckedHandler(object sender, object message)
         {
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
