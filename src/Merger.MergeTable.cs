@@ -239,7 +239,7 @@ namespace TORLATIX.ValvaRia.Merger
 
             while (dbReader.Read())
             {
-              if (m_progressIntervall >= 100)
+              if (m_progressIntervall >= AUTO_PROGRESS_INTERVALL)
               {
                 ProgressNumber("!");
                 m_progressIntervall = 0;
@@ -424,7 +424,7 @@ namespace TORLATIX.ValvaRia.Merger
                   GetFromSideTable(srcConnector, "NODE", prefix, dbReader.GetSpecial("OBJ_ToNode_REF"), "OBJ_Key", out downstreamNodeKey);
                 }
 
-                if (m_dispIntervall >= 100)
+                if (m_dispIntervall >= AUTO_DISP_INTERVALL)
                 {
                   ProgressMessage("Merging " + dataType.Name + "... " + insertCount.ToString() + " of " + recordCount.ToString(), Color.Black, FontStyle.Regular, BEGIN_0_NO_INDENT);
                   m_dispIntervall = 0;

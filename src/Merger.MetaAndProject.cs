@@ -279,7 +279,7 @@ namespace TORLATIX.ValvaRia.Merger
                     {
                         // Begin opens a logged step that the finally block always closes with End.
                         // errorCount carries the count from the catch block into that End call.
-                        Begin(0, "MergeProject()", 1);
+                        Begin(BEGIN_0_NO_INDENT, "MergeProject()", 1);
 
                         // Target project might not exist, so create a new one. Must be the program's project type!
                         if (!m_dstProject.IsValid())
@@ -354,7 +354,7 @@ namespace TORLATIX.ValvaRia.Merger
                     }
                     finally
                     {
-                        End(0, "MergeProject()", 1, errorCount);
+                        End(BEGIN_0_NO_INDENT, "MergeProject()", 1, errorCount);
                         WriteLog("");
                     }
                 }

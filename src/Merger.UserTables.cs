@@ -58,8 +58,8 @@ namespace TORLATIX.ValvaRia.Merger
             // Called before the job merge so its result is known while jobs are copied.
             // JOB_IsDefault is among the columns listed for Job.
             m_keepDefaultJob = this.CleanJobsBeforeMerge();
-            // Jobs pass a fixed 1 where other tables pass a user setting.
-            this.MergeTable<Job>(m_dstUserDatabase, m_srcUserDatabase, 1, "", "JOB_", "JOBS",
+            // Jobs pass a fixed MODE_MERGE_01_IGNORE where other tables pass a user setting.
+            this.MergeTable<Job>(m_dstUserDatabase, m_srcUserDatabase, MODE_MERGE_01_IGNORE, "", "JOB_", "JOBS",
                 "FindJobByPK", "FindJobByKey", new string[] { "JOB_Key" },
                 "NewJob", new Type[] { typeof(string), typeof(string), typeof(bool) },
                 new string[] { }, new string[] { "JOB_TechAsst_REF", "JOB_Location_REF", "JOB_Point_REF", "JOB_Operator_REF", 
@@ -71,7 +71,7 @@ namespace TORLATIX.ValvaRia.Merger
             this.MergeTable<JobVariant>(m_dstUserDatabase, m_srcUserDatabase, m_mergeJobPositions, "", "JV_", "JOBVARS",
                 "FindJobVariantByPK", "FindJobVariantByJobAndKey", new string[] { "JV_Job_FK", "JV_Key" },
                 "NewJobVariant", new Type[] { typeof(string), typeof(string), typeof(bool) },
-                new string[] { }, new string[] { "JV_Job_FK" }, SortOrderSetMode.DefaultOnAdd, 22);
+                new string[] { }, new string[] { "JV_Job_FK" }, SortOrderSetMode.DefaultOnAdd, STA_MODE_22_ALL_POSITIONS);
 
             this.MergeTable<JobPos>(m_dstUserDatabase, m_srcUserDatabase, m_mergeJobPositions, "", "POS_", "JOBPOSS",
                 "FindJobPosByPK", "FindJobPosByVariantAndDistanceAndItemNoAndWorkGroup", 
@@ -79,7 +79,7 @@ namespace TORLATIX.ValvaRia.Merger
                 "NewJobPos", new Type[] { typeof(string) }, 
                 new string[] { }, new string[] {"POS_Job_FK", "POS_JobVariant_FK", "POS_JobPos_REF", "POS_MethodGroup_REF", "POS_SingleMethod_REF", "POS_CostPos_REF", "POS_Inspection_REF", "POS_Object_REF", 
                     "POS_Defect_REF", "POS_Zone_REF", "POS_WorkGroup_REF", "POS_Operator_REF", "POS_Present_REF", "POS_Equipment_REF", "POS_Camera_REF"},
-                SortOrderSetMode.DefaultOnAdd, 23);
+                SortOrderSetMode.DefaultOnAdd, STA_MODE_23_QUANTITY_ORDERL);
 
             // The media sources are under m_srcMediaPath, while the targets are under the
             // destination project path. These four paths must be set before JobPosMM, which is
@@ -97,7 +97,7 @@ namespace TORLATIX.ValvaRia.Merger
             this.MergeTable<JobPosCost>(m_dstUserDatabase, m_srcUserDatabase, m_mergeJobPositions, "", "COST_", "JOBPOSCOSTS",
                 "FindJobPosCostByPK", "FindJobPosCostByJobPosAndPosition", new string[] { "COST_JobPos_FK", "COST_Key" },
                 "NewJobPosCost", new Type[] { typeof(string) },
-                new string[] { }, new string[] { "COST_JobPos_FK", "COST_Supplier_REF", "COST_Equipment_REF", "COST_Operator_REF" }, SortOrderSetMode.DefaultOnAdd, 24);
+                new string[] { }, new string[] { "COST_JobPos_FK", "COST_Supplier_REF", "COST_Equipment_REF", "COST_Operator_REF" }, SortOrderSetMode.DefaultOnAdd, STA_MODE_24_ORDER_POSITIONS);
 
             this.MergeTable<JobGPX>(m_dstUserDatabase, m_srcUserDatabase, m_mergeJobs, "", "JGPX_", "JOBGPXS",
                 "FindJobGPXByPK", "FindJobGPXByJobAndGroupAndProcess", new string[] { "JGPX_Job_FK", "JGPX_WorkGroup_REF", "JGPX_WorkProc_REF" },
@@ -206,7 +206,7 @@ namespace TORLATIX.ValvaRia.Merger
             this.MergeTable<Node>(m_dstUserDatabase, m_srcUserDatabase, m_mergeNodes, "", "OBJ_", "NODES",
                 "FindNodeByPK", "FindNodeByProjectAndLegAndKey", new string[] { "OBJ_Project_FK", "OBJ_Group", "OBJ_Key" },
                 "NewNode", new Type[] { typeof(string), typeof(string), typeof(bool) },
-                new string[] { }, new string[] { "OBJ_Project_FK", "OBJ_TechAsst_FK", "OBJ_Node_REF", "OBJ_Location_REF", "OBJ_Point_REF" }, SortOrderSetMode.AutoIncrement, 11, protectObjects: this.m_protectObjects);
+                new string[] { }, new string[] { "OBJ_Project_FK", "OBJ_TechAsst_FK", "OBJ_Node_REF", "OBJ_Location_REF", "OBJ_Point_REF" }, SortOrderSetMode.AutoIncrement, STA_MODE_11_INS_NODES, protectObjects: this.m_protectObjects);
 
             this.MergeTable<NodeHistory>(m_dstUserDatabase, m_srcUserDatabase, m_mergeUserHistory, "", "H_", "NODHISTS",
                 "FindNodeHistoryByPK", "FindNodeHistoryByNodeAndTypeAndDate", new string[] { "H_Node_FK", "H_Type", "H_EnteringDate" },
@@ -221,7 +221,7 @@ namespace TORLATIX.ValvaRia.Merger
             this.MergeTable<NodePart>(m_dstUserDatabase, m_srcUserDatabase, m_mergeNodes, "", "NOP_", "NODPARTS",
                 "FindNodePartByPK", "FindNodePartByNodeAndTypeAndKey", new string[] { "NOP_Node_FK", "NOP_Type", "NOP_Key" },
                 "NewNodePart", new Type[] { typeof(string), typeof(string) }, 
-                new string[] { }, new string[] { "NOP_Node_FK" }, SortOrderSetMode.KeepSource, 12, protectObjects: this.m_protectObjects);
+                new string[] { }, new string[] { "NOP_Node_FK" }, SortOrderSetMode.KeepSource, STA_MODE_12_NOP_NODES, protectObjects: this.m_protectObjects);
 
             // A fresh map is made before NodeEntry is merged, so nothing from a previous run
             // carries over. The entries name NOE_Section_REF, yet sections are merged only later
@@ -230,12 +230,12 @@ namespace TORLATIX.ValvaRia.Merger
             this.MergeTable<NodeEntry>(m_dstUserDatabase, m_srcUserDatabase, m_mergeNodes, "", "NOE_", "NODENTRYS",
                 "FindNodeEntryByPK", "FindNodeEntryByNodeAndTypeAndKey", new string[] { "NOE_Node_FK", "NOE_Type", "NOE_Key" },
                 "NewNodeEntry", new Type[] { typeof(string), typeof(string) },
-                new string[] { }, new string[] { "NOE_Node_FK", "NOE_Section_REF" }, SortOrderSetMode.KeepSource, 13, protectObjects: this.m_protectObjects);
+                new string[] { }, new string[] { "NOE_Node_FK", "NOE_Section_REF" }, SortOrderSetMode.KeepSource, STA_MODE_13_NOE_NODES, protectObjects: this.m_protectObjects);
 
             this.MergeTable<NodeBuilding>(m_dstUserDatabase, m_srcUserDatabase, m_mergeNodes, "", "NOB_", "NODBLDGS",
                 "FindNodeBuildingByPK", "FindNodeBuildingByNodeAndTypeAndKey", new string[] { "NOB_Node_FK", "NOB_Type", "NOB_Key" },
                 "NewNodeBuilding", new Type[] { typeof(string), typeof(string) }, 
-                new string[] { }, new string[] { "NOB_Node_FK", "NOB_Manufacturer_REF", "NOB_Cover_REF", "NOB_Entry_REF", "NOB_Point_REF" }, SortOrderSetMode.DefaultOnAdd, 14, protectObjects: this.m_protectObjects);
+                new string[] { }, new string[] { "NOB_Node_FK", "NOB_Manufacturer_REF", "NOB_Cover_REF", "NOB_Entry_REF", "NOB_Point_REF" }, SortOrderSetMode.DefaultOnAdd, STA_MODE_14_NOB_NODES, protectObjects: this.m_protectObjects);
 
             // Inspections pass protectObjects false explicitly, unlike the object tables above,
             // which pass m_protectObjects. They are gated by m_mergeNodInspections and are
@@ -244,19 +244,19 @@ namespace TORLATIX.ValvaRia.Merger
                 "FindNodeInspectionByPK", "FindNodeInspectionByNodeAndKeyAndTypeAndDate", new string[] { "INS_Node_FK", "INS_Key", "INS_Type", "INS_StartDate" },
                 "NewNodeInspection", new Type[] { typeof(string), typeof(string), typeof(DateTime) },
                 new string[] { }, new string[] { "INS_Node_FK", "INS_Job_FK", "INS_Operator_REF", "INS_Present_REF", 
-                    "INS_Equipment_REF", "INS_Camera_REF", "INS_Variant_REF" }, SortOrderSetMode.KeepSource, 15, sortOrderInCaption: 1, protectObjects: false);
+                    "INS_Equipment_REF", "INS_Camera_REF", "INS_Variant_REF" }, SortOrderSetMode.KeepSource, STA_MODE_15_INS_OBSCHILD, sortOrderInCaption: 1, protectObjects: false);
 
             this.MergeTable<NodeStatistics>(m_dstUserDatabase, m_srcUserDatabase, m_mergeNodInspections, "", "STA_", "NODSTATS",
                 "FindNodeStatisticsByPK", "FindNodeStatisticsByInspectionAndType", new string[] { "STA_Inspection_FK", "STA_Type" },
                 "NewNodeStatistics", new Type[] { typeof(string) },
-                new string[] { }, new string[] { "STA_Inspection_FK" }, SortOrderSetMode.DefaultOnAdd, 16);
+                new string[] { }, new string[] { "STA_Inspection_FK" }, SortOrderSetMode.DefaultOnAdd, STA_MODE_16_LIN_OBSCHILD);
 
             // Observations are matched on inspection, depth, code, text and memo together. A
             // change in any of these adds a new row rather than matching an existing one.
             this.MergeTable<NodeObservation>(m_dstUserDatabase, m_srcUserDatabase, m_mergeNodObservations, "", "OBS_", "NODOBSS",
                 "FindNodeObservationByPK", "FindNodeObservationBy2ndKey", new string[] { "OBS_Inspection_FK", "OBS_Depth", "OBS_OpCode", "OBS_Observation", "OBS_Memo" },
                 "NewNodeObservation", new Type[] { typeof(decimal?), typeof(string) },
-                new string[] { }, new string[] { "OBS_Inspection_FK", "OBS_Part_REF", "OBS_Report_REF", "OBS_Entry_REF" }, SortOrderSetMode.KeepSource, 17);
+                new string[] { }, new string[] { "OBS_Inspection_FK", "OBS_Part_REF", "OBS_Report_REF", "OBS_Entry_REF" }, SortOrderSetMode.KeepSource, STA_MODE_17_OBS_OBSCHILD);
 
             // These paths are switched to the node folders just before NodeObsMM. Any media table
             // merged after this point would use the Nod folders until they are reassigned.
@@ -268,7 +268,7 @@ namespace TORLATIX.ValvaRia.Merger
             this.MergeTable<NodeObsMM>(m_dstUserDatabase, m_srcUserDatabase, m_mergeNodObservations, "", "OMM_", "NODOBSMMS",
                 "FindNodeObsMMByPK", "FindNodeObsMMByObservationAndFileName", new string[] { "OMM_Observation_FK", "OMM_FileName" },
                 "NewNodeObsMM", new Type[] { typeof(string), typeof(string) },
-                new string[] { }, new string[] { "OMM_Observation_FK" }, SortOrderSetMode.DefaultOnAdd, 18);
+                new string[] { }, new string[] { "OMM_Observation_FK" }, SortOrderSetMode.DefaultOnAdd, STA_MODE_18_OMM_OBSCHILD);
 
             this.MergeTable<NodeMes>(m_dstUserDatabase, m_srcUserDatabase, m_mergeMeasurements, "", "MES_", "NODMESS",
                 "FindNodeMesByPK", "FindNodeMesByInspectionAndNameAndOrTypeAndOrDate", new string[] { "MES_Inspection_FK", "MES_Name", "MES_Type", "MES_Date" },
@@ -294,7 +294,7 @@ namespace TORLATIX.ValvaRia.Merger
                 "NewSection", new Type[] { typeof(string), typeof(string), typeof(bool) },
                 new string[] { }, new string[] { "OBJ_Project_FK", "OBJ_TechAsst_FK", "OBJ_Section_REF", "OBJ_FromNode_REF", 
                     "OBJ_ToNode_REF", "OBJ_FromLocation_REF", "OBJ_ToLocation_REF", "OBJ_FromPoint_REF",
-                    "OBJ_MidPoint_REF", "OBJ_ToPoint_REF" }, SortOrderSetMode.AutoIncrement, 1, protectObjects: this.m_protectObjects);
+                    "OBJ_MidPoint_REF", "OBJ_ToPoint_REF" }, SortOrderSetMode.AutoIncrement, STA_MODE_1_INS_NODSEC, protectObjects: this.m_protectObjects);
 
             this.MergeTable<SecHistory>(m_dstUserDatabase, m_srcUserDatabase, m_mergeUserHistory, "", "H_", "SECHISTS",
                 "FindSecHistoryByPK", "FindSecHistoryBySectionAndTypeAndDate", new string[] { "H_Section_FK", "H_Type", "H_EnteringDate" },
@@ -313,17 +313,17 @@ namespace TORLATIX.ValvaRia.Merger
                 "FindSecInspectionByPK", "FindSecInspectionBySectionAndKeyAndTypeAndDate", new string[] { "INS_Section_FK", "INS_Key", "INS_Type", "INS_StartDate" },
                 "NewSecInspection", new Type[] { typeof(string), typeof(string), typeof(DateTime) },
                 new string[] { }, new string[] { "INS_Section_FK", "INS_Job_FK", "INS_StartNode_REF", "INS_EndNode_REF", "INS_Operator_REF", 
-                    "INS_Present_REF", "INS_Equipment_REF", "INS_Camera_REF", "INS_Variant_REF" }, SortOrderSetMode.KeepSource, 2, sortOrderInCaption: 2, protectObjects: false);
+                    "INS_Present_REF", "INS_Equipment_REF", "INS_Camera_REF", "INS_Variant_REF" }, SortOrderSetMode.KeepSource, STA_MODE_2_INS_SECTION, sortOrderInCaption: 2, protectObjects: false);
 
             this.MergeTable<SecStatistics>(m_dstUserDatabase, m_srcUserDatabase, m_mergeSecInspections, "", "STA_", "SECSTATS",
                 "FindSecStatisticsByPK", "FindSecStatisticsByInspectionAndType", new string[] { "STA_Inspection_FK", "STA_Type" },
                 "NewSecStatistics", new Type[] { typeof(string) },
-                new string[] { }, new string[] { "STA_Inspection_FK" }, SortOrderSetMode.DefaultOnAdd, 3);
+                new string[] { }, new string[] { "STA_Inspection_FK" }, SortOrderSetMode.DefaultOnAdd, STA_MODE_3_LIN_SECTION);
 
             this.MergeTable<SecObservation>(m_dstUserDatabase, m_srcUserDatabase, m_mergeSecObservations, "", "OBS_", "SECOBSS",
                 "FindSecObservationByPK", "FindSecObservationBy2ndKey", new string[] { "OBS_Inspection_FK", "OBS_Distance", "OBS_OpCode", "OBS_Observation", "OBS_Memo" },
                 "NewSecObservation", new Type[] { typeof(decimal?), typeof(string) },
-                new string[] { }, new string[] { "OBS_Inspection_FK", "OBS_StartPoint_REF", "OBS_EndPoint_REF", "OBS_Report_REF", "OBS_LateralSection_REF", "OBS_Entry_REF" }, SortOrderSetMode.KeepSource, 4);
+                new string[] { }, new string[] { "OBS_Inspection_FK", "OBS_StartPoint_REF", "OBS_EndPoint_REF", "OBS_Report_REF", "OBS_LateralSection_REF", "OBS_Entry_REF" }, SortOrderSetMode.KeepSource, STA_MODE_4_OBS_SECTION);
 
             // Reset to the Sec folders because the node block above pointed them at Nod. SecObsMM
             // relies on these values.
@@ -335,7 +335,7 @@ namespace TORLATIX.ValvaRia.Merger
             this.MergeTable<SecObsMM>(m_dstUserDatabase, m_srcUserDatabase, m_mergeSecObservations, "", "OMM_", "SECOBSMMS",
                 "FindSecObsMMByPK", "FindSecObsMMByObservationAndFileName", new string[] { "OMM_Observation_FK", "OMM_FileName" },
                 "NewSecObsMM", new Type[] { typeof(string), typeof(string) },
-                new string[] { }, new string[] { "OMM_Observation_FK" }, SortOrderSetMode.DefaultOnAdd, 5);
+                new string[] { }, new string[] { "OMM_Observation_FK" }, SortOrderSetMode.DefaultOnAdd, STA_MODE_5_OMM_SECTION);
 
             this.MergeTable<SecMes>(m_dstUserDatabase, m_srcUserDatabase, m_mergeMeasurements, "", "MES_", "SECMESS",
                 "FindSecMesByPK", "FindSecMesByInspectionAndNameAndOrTypeAndOrDate", new string[] { "MES_Inspection_FK", "MES_Name", "MES_Type", "MES_Date" },

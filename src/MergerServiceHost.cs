@@ -270,7 +270,7 @@ namespace TORLATIX.ValvaRia.Merger
         internal static TORLATIXGeneralException GenerateError(string className, string functionName, int number, Exception inner = null, params object[] textParams)
         {
             //create exception
-            string assemblyName = ValvaRiaMerger.AssemblyInfo[0];
+            string assemblyName = ValvaRiaMerger.AssemblyInfo[(int)TORLATIX.Core.AssemblyInfo.AssemblyProduct];
             string message = "#UNSPECIFIED";
             ExceptionSeverity severity = ExceptionSeverity.Fatal;
             if (number == 1)
