@@ -24,8 +24,6 @@ namespace TORLATIX.ValvaRia.Merger
             {
                 if (!string.IsNullOrEmpty(fileName))
                 {
-                    string file = null;
-                    string file2 = null;
                     if (fileType == "SCA")
                     {
                         string dir = Path.Combine(m_srcScanExPath, filePath);
@@ -33,13 +31,11 @@ namespace TORLATIX.ValvaRia.Merger
                         {
                             foreach (string sFile in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
                             {
-                                file = sFile;
                                 // The destination path is built by text replacement, so any
                                 // subfolder below the scan root is kept. This relies on the file
                                 // path starting with m_srcScanExPath exactly as Directory.GetFiles
                                 // returns it.
-                                file2 = file.Replace(m_srcScanExPath, m_dstScanExPath);
-                                MergeFile(file, file2);
+                                MergeFile(sFile, sFile.Replace(m_srcScanExPath, m_dstScanExPath));
                             }
                         }
                     }
@@ -52,9 +48,7 @@ namespace TORLATIX.ValvaRia.Merger
                         {
                             foreach (string sFile in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
                             {
-                                file = sFile;
-                                file2 = file.Replace(m_srcLaserPath, m_dstLaserPath);
-                                MergeFile(file, file2);
+                                MergeFile(sFile, sFile.Replace(m_srcLaserPath, m_dstLaserPath));
                             }
                         }
                     }
@@ -67,17 +61,13 @@ namespace TORLATIX.ValvaRia.Merger
                         {
                             foreach (string sFile in Directory.GetFiles(dir, Path.GetFileNameWithoutExtension(fileName) +".*", SearchOption.TopDirectoryOnly))
                             {
-                                file = sFile;
-                                file2 = file.Replace(m_srcVideoPath, m_dstVideoPath);
-                                MergeFile(file, file2);
+                                MergeFile(sFile, sFile.Replace(m_srcVideoPath, m_dstVideoPath));
                             }
                         }
                     }
                     else if (fileType.StartsWith("PI",StringComparison.OrdinalIgnoreCase))
                     {
-                        file = Path.Combine(m_srcPicPath, fileName);
-                        file2 = Path.Combine(m_dstPicPath, fileName);
-                        MergeFile(file, file2);
+                        MergeFile(Path.Combine(m_srcPicPath, fileName), Path.Combine(m_dstPicPath, fileName));
                     }
                 }
             }
@@ -125,7 +115,7 @@ namespace TORLATIX.ValvaRia.Merger
         /// when m_createObjectHistory is set. Participant history goes to the meta database and the
         /// rest goes to the user database.
         /// </summary>
-        private void CreateHistory(BaseObjects dstObject) // Erzeugt eine Historie f?r das genannte Objekt
+        private void CreateHistory(BaseObjects dstObject)
         {
             if (dstObject is Project proj)
             {

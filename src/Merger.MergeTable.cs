@@ -255,7 +255,7 @@ namespace TORLATIX.ValvaRia.Merger
                 isJobModuleOnly = jobType == "TVI";
               }
 
-              Guid objectPK = (Guid)(Object)dbReader.GetSpecial(prefix + "PK");
+              Guid objectPK = (Guid)dbReader.GetSpecial(prefix + "PK");
               Object objectDeleted = dbReader.GetValue(prefix + "Deleted");
               Object objectTimeStamp = dbReader.GetValue(prefix + "TimeStamp");
 
@@ -310,7 +310,7 @@ namespace TORLATIX.ValvaRia.Merger
                     {
                       case STA_MODE_2_INS_SECTION:
                         {
-                          Guid sectionPK = (Guid)(Object)dbReader.GetSpecial("INS_Section_FK");
+                          Guid sectionPK = (Guid)dbReader.GetSpecial("INS_Section_FK");
                           if (!m_pathList[0].Contains(sectionPK))
                             skip = true;
                         }
@@ -319,7 +319,7 @@ namespace TORLATIX.ValvaRia.Merger
                       case STA_MODE_3_LIN_SECTION:
                       case STA_MODE_16_LIN_OBSCHILD:
                         {
-                          Guid inspectionPK = (Guid)(Object)dbReader.GetSpecial("STA_Inspection_FK");
+                          Guid inspectionPK = (Guid)dbReader.GetSpecial("STA_Inspection_FK");
                           if (!m_pathList[1].Contains(inspectionPK))
                             skip = true;
                         }
@@ -328,7 +328,7 @@ namespace TORLATIX.ValvaRia.Merger
                       case STA_MODE_4_OBS_SECTION:
                       case STA_MODE_17_OBS_OBSCHILD:
                         {
-                          Guid inspectionPK = (Guid)(Object)dbReader.GetSpecial("OBS_Inspection_FK");
+                          Guid inspectionPK = (Guid)dbReader.GetSpecial("OBS_Inspection_FK");
                           if (!m_pathList[1].Contains(inspectionPK))
                             skip = true;
                         }
@@ -337,7 +337,7 @@ namespace TORLATIX.ValvaRia.Merger
                       case STA_MODE_5_OMM_SECTION:
                       case STA_MODE_18_OMM_OBSCHILD:
                         {
-                          Guid obsCodePK = (Guid)(Object)dbReader.GetSpecial("OMM_Observation_FK");
+                          Guid obsCodePK = (Guid)dbReader.GetSpecial("OMM_Observation_FK");
                           if (!m_pathList[2].Contains(obsCodePK))
                             skip = true;
                         }
@@ -345,7 +345,7 @@ namespace TORLATIX.ValvaRia.Merger
 
                       case STA_MODE_12_NOP_NODES:
                         {
-                          Guid nodePK = (Guid)(Object)dbReader.GetSpecial("NOP_Node_FK");
+                          Guid nodePK = (Guid)dbReader.GetSpecial("NOP_Node_FK");
                           if (!m_pathList[0].Contains(nodePK))
                             skip = true;
                         }
@@ -353,7 +353,7 @@ namespace TORLATIX.ValvaRia.Merger
 
                       case STA_MODE_13_NOE_NODES:
                         {
-                          Guid nodePK = (Guid)(Object)dbReader.GetSpecial("NOE_Node_FK");
+                          Guid nodePK = (Guid)dbReader.GetSpecial("NOE_Node_FK");
                           if (!m_pathList[0].Contains(nodePK))
                             skip = true;
                         }
@@ -361,7 +361,7 @@ namespace TORLATIX.ValvaRia.Merger
 
                       case STA_MODE_14_NOB_NODES:
                         {
-                          Guid nodePK = (Guid)(Object)dbReader.GetSpecial("NOB_Node_FK");
+                          Guid nodePK = (Guid)dbReader.GetSpecial("NOB_Node_FK");
                           if (!m_pathList[0].Contains(nodePK))
                             skip = true;
                         }
@@ -369,7 +369,7 @@ namespace TORLATIX.ValvaRia.Merger
 
                       case STA_MODE_15_INS_OBSCHILD:
                         {
-                          Guid nodePK = (Guid)(Object)dbReader.GetSpecial("INS_Node_FK");
+                          Guid nodePK = (Guid)dbReader.GetSpecial("INS_Node_FK");
                           if (!m_pathList[0].Contains(nodePK))
                             skip = true;
                         }
@@ -387,7 +387,7 @@ namespace TORLATIX.ValvaRia.Merger
                     {
                       case STA_MODE_22_ALL_POSITIONS:
                         {
-                          Guid jobPK = (Guid)(Object)dbReader.GetSpecial("JV_Job_FK");
+                          Guid jobPK = (Guid)dbReader.GetSpecial("JV_Job_FK");
                           if (!m_pathList[0].Contains(jobPK))
                             skip = true;
                         }
@@ -395,7 +395,7 @@ namespace TORLATIX.ValvaRia.Merger
 
                       case STA_MODE_23_QUANTITY_ORDERL:
                         {
-                          Guid jobPosPK = (Guid)(Object)dbReader.GetSpecial("POS_JobVariant_FK");
+                          Guid jobPosPK = (Guid)dbReader.GetSpecial("POS_JobVariant_FK");
                           if (!m_pathList[1].Contains(jobPosPK))
                             skip = true;
                         }
@@ -403,7 +403,7 @@ namespace TORLATIX.ValvaRia.Merger
 
                       case STA_MODE_24_ORDER_POSITIONS:
                         {
-                          Guid costPK = (Guid)(Object)dbReader.GetSpecial("COST_JobPos_FK");
+                          Guid costPK = (Guid)dbReader.GetSpecial("COST_JobPos_FK");
                           if (!m_pathList[2].Contains(costPK))
                             skip = true;
                         }
@@ -488,7 +488,7 @@ namespace TORLATIX.ValvaRia.Merger
                     {
                       if (!m_replacedForeignKeys.Contains((Guid)mapped))
                       {
-                        var array = (Array)selectMethodInfo.Invoke(dstDatabase, new Object[] { ESQL.EqualGUID(condition) + " '" + (mapped == null ? null : mapped.ToString()) + "'", null, 0, 0 });
+                        var array = (Array)selectMethodInfo.Invoke(dstDatabase, new Object[] { ESQL.EqualGUID(condition) + " '" + mapped.ToString() + "'", null, 0, 0 });
                         foreach (var item in array)
                         {
                           dstDatabase.Delete((BaseObjects)Activator.CreateInstance(dataType, new Object[] { item }), 2, null);
@@ -675,14 +675,13 @@ namespace TORLATIX.ValvaRia.Merger
                     // copy ref columns
                     if (jobMerge)
                     {
-                      Job job = (Object)destinationObject as Job;
+                      Job job = destinationObject as Job;
                       // Job keys are unique regardless of case; a clash gets the first 8
                       // characters of a new Guid appended, e.g. "A1" becomes "A13f2c9b1e". Unique
                       // keys are recorded so later rows clash with them too.
                       if (JobsDuplicates.Contains<String>(job.Data.JOB_Key, StringComparer.OrdinalIgnoreCase))
                       {
-                        Guid guid = Guid.NewGuid();
-                        job.Data.JOB_Key = job.Data.JOB_Key + guid.ToString().Substring(0, 8);
+                        job.Data.JOB_Key = job.Data.JOB_Key + Guid.NewGuid().ToString().Substring(0, 8);
                       }
                       else
                       {

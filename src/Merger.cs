@@ -149,7 +149,7 @@ namespace TORLATIX.ValvaRia.Merger
                 {
                     // Each character is taken as a single digit. A non-digit character yields a
                     // value outside 0..5, which MergeMode reports as "Merging disabled".
-                    int value = (int)(chars[i] - '0');
+                    int value = chars[i] - '0';
 
                     switch (i)
                     {
@@ -226,7 +226,7 @@ namespace TORLATIX.ValvaRia.Merger
 
                 for (int i = 0; i < 32; i++)
                 {
-                    int value = (int)(chars[i] - '0');
+                    int value = chars[i] - '0';
 
                     switch (i)
                     {
@@ -627,8 +627,7 @@ namespace TORLATIX.ValvaRia.Merger
                 // Every "DB" substring of the destination data source is removed, not only a
                 // trailing one, to obtain the path handed to the backup.
                 string dir = DstUserDatabase.Connector.InformationEx.DataSource.Replace("DB", string.Empty);
-                string source = dir;
-                string backup = BackupDatabase.MakeBackup(source, out backupMessage, null, "Merger");
+                string backup = BackupDatabase.MakeBackup(dir, out backupMessage, null, "Merger");
                 return BackupDatabase.IsBackupOk(backup);
             }
             catch (Exception e)
